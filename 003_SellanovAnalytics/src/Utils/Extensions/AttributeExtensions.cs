@@ -1,0 +1,18 @@
+namespace Sellano.vAnalytics.Utils.Extensions {
+    using System;
+    using System.Linq;
+
+    public static class AttributeExtensions {
+        public static TValue GetAttributeValue<TAttribute, TValue>(this Type type, Func<TAttribute, TValue> valueSelector) where TAttribute : Attribute {
+            // Takes the first matching attribute, including inherited ones.
+            TAttribute atttr = type.GetCustomAttributes(typeof(TAttribute), true).FirstOrDefault() as TAttribute;
+
+            if (atttr != null) {
+                return valueSelector.Invoke(atttr);
+            }
+
+            // Without the attribute the selector is never called and default(TValue) is returned.
+            return default(TValue);
+        }
+    }
+}
