@@ -74,6 +74,14 @@ namespace Sellano.CodianRemoteManagement
         }
         #endregion
 
+        /// <summary>
+        /// For ArrayType and StructType members, whose children go in Array.
+        /// </summary>
+        public XmlRpcMember(String name, RpcType type)
+            : this(name, type, "")
+        {
+        }
+
         private String _name = "";
         private RpcType _type;
         private String _value = "";
