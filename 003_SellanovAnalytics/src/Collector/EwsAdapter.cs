@@ -13,7 +13,6 @@ using Microsoft.Exchange.WebServices.Data;
 
 using Sellano.Common;
 using Sellano.vAnalytics.RDS;
-using Sellano.vAnalytics.Common;
 using Sellano.vAnalytics.Collector.Exchange;
 
 namespace Sellano.vAnalytics.Collector

@@ -1,6 +1,7 @@
 using NLog;
 using System;
 using System.Xml.XPath;
+using Sellano.Common;
 using Sellano.vAnalytics.Config;
 using Sellano.vAnalytics.Utils;
 using Sellano.vAnalytics.VAS;

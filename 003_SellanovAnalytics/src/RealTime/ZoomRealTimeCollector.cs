@@ -7,7 +7,6 @@ using System.Threading;
 using Sellano.Common;
 using Sellano.vAnalytics.Collector;
 using Sellano.vAnalytics.Collector.Models;
-using Sellano.vAnalytics.Common;
 using Sellano.vAnalytics.RealTime.Presence;
 using Sellano.vAnalytics.VAS;
 
