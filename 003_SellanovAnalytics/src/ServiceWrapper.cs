@@ -10,6 +10,7 @@ namespace Sellano.vAnalytics
     using Sellano.vAnalytics.VRS;
     using Sellano.vAnalytics.VRT;
     using Sellano.vAnalytics.RDS;
+    using Endpoint = Sellano.vAnalytics.VAS.Endpoint;
     using KeyValuePair = System.Collections.Generic.KeyValuePair<string, string>;
 
     internal class ServiceWrapper : ILogSink, IDisposable, ICollectorHelper
