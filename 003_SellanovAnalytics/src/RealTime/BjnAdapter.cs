@@ -9,7 +9,6 @@ using NLog;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Sellano.Common;
-using Sellano.vAnalytics.RealTime.BjnModel;
 using Sellano.vAnalytics.VAS;
 
 namespace Sellano.vAnalytics.RealTime

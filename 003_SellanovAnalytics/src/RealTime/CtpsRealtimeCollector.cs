@@ -171,12 +171,12 @@ namespace Sellano.vAnalytics.RealTime
 
         private void InitForRtDetail( ViSystem system )
         {
-            _minRefreshTtl = system.GetConfig<int>( "rt.detail.refresh.interval", 10 );
+            _minRefreshTtl = system.GetConfig( "rt.detail.refresh.interval", 10 );
             // Every participant added to this collection is refreshed through
             // RefreshParticipantQualityHandler at the configured interval, default 10.
             _participants = new RefreshingCollection<string, Participant>( _minRefreshTtl, RefreshParticipantQualityHandler );
             _participants.TurnLogOn( System.id, System.name );
-            _participants.MaxDelayTime = system.GetConfig<int>( "rt.maxDelay.seconds", 600 );
+            _participants.MaxDelayTime = system.GetConfig( "rt.maxDelay.seconds", 600 );
             var listenerPort = Helper.GetConfigValue<string>( "van.http.listener.port", "22280" );
             var listenerAddressDefault = NetworkUtil.GetDefaultIPAddress();
             var listenerAddress = Helper.GetConfigValue<string>( "van.http.listener.address", listenerAddressDefault );

@@ -10,7 +10,6 @@ using javax.telephony.events;
 using javax.telephony.callcontrol;
 using Address = javax.telephony.Address;
 using Sellano.vAnalytics.VAS;
-using Sellano.vAnalytics.Configs;
 using Sellano.vAnalytics.RealTime.Presence;
 using System.IO;
 using System.Text;
@@ -62,6 +61,15 @@ namespace Sellano.vAnalytics.RealTime
                 return null;
 
             return _terminalDevices.Select(x => x.Value).ToList();
+        }
+
+        /// <summary>
+        /// Get the calls of the devices that are in a call now
+        /// </summary>
+        /// <returns></returns>
+        public List<ActiveCall> GetCalls()
+        {
+            return GetDevices().Where(x => x.Call != null).Select(x => x.Call).ToList();
         }
 
         /// <summary>

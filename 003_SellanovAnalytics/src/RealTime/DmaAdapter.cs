@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sellano.Common;
-using Sellano.vAnalytics.Services;
 using System.Net;
 using System.Xml.Linq;
 using System.Xml.XPath;

@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using NLog;
 using Sellano.Common;
-using Sellano.vAnalytics.DataModel;
 using Sellano.vAnalytics.RealTime.Presence;
 using Sellano.vAnalytics.VAS;
 using System.Collections;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Sellano.vAnalytics.RealTime.Presence.PresenceHelpers;
 
 namespace Sellano.vAnalytics.RealTime
 {

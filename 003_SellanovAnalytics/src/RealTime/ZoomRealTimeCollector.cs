@@ -695,7 +695,7 @@ namespace Sellano.vAnalytics.RealTime
         {
             try
             {
-                var converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(T));
+                var converter = global::System.ComponentModel.TypeDescriptor.GetConverter(typeof(T));
                 var value = (T)converter.ConvertFromString(valueToParse);
                 return value;
             }

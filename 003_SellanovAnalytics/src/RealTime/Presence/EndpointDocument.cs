@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Sellano.vAnalytics.RealTime.Presence.PresenceHelpers;
 
 namespace Sellano.vAnalytics.RealTime.Presence
 {
