@@ -280,6 +280,23 @@ namespace Sellano.vAnalytics
         }
 
         /// <summary>
+        /// Typed variant of GetConfigValue(key, defaultValue): the value converted to T with the
+        /// invariant culture; an unset, empty or unconvertible value gives defaultValue.
+        /// </summary>
+        public T GetConfigValue<T>(string key, T defaultValue)
+        {
+            var value = GetConfigValue(key);
+            try
+            {
+                return String.IsNullOrEmpty(value) ? defaultValue : (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            }
+            catch
+            {
+                return defaultValue;
+            }
+        }
+
+        /// <summary>
         /// Get a config value from the configuration server.
         /// If not found, null will be returned.
         /// </summary>

@@ -81,9 +81,9 @@ namespace Sellano.vAnalytics.Collector
             return Helper.GetLastDocument(System.id, DocumentType);
         }
 
-        protected bool UploadDocument(string docName, string metadata, string xml)
+        protected bool UploadDocument(string docName, string metadata, string contents)
         {
-            return UploadDocument(docName, metadata, xml, true);
+            return UploadDocument(docName, metadata, contents, true);
         }
 
         protected bool UploadDocument(string docName, string metadata, string data, bool bDataIsXml)

@@ -160,7 +160,7 @@ namespace Sellano.vAnalytics.Collector {
                     UploadDocument(
                         string.Format("{0}:CdrLog:empty", System.name),
                         _metadata.ComposeData(),
-                        null);
+                        (byte[])null);
                 }
             }
         }

@@ -8,7 +8,6 @@ using Sellano.Common;
 using System.Xml.Serialization;
 using System.Xml.XPath;
 using ikvm.extensions;
-using vAnalyticsWorker.Properties;
 using Newtonsoft.Json;
 using System.Globalization;
 

@@ -74,7 +74,7 @@ namespace Sellano.vAnalytics.Utils
 		/// statusList is enumerated twice, so it should be a collection that yields the same items
 		/// each time.
 		/// </summary>
-		public static TestConnectionStatus OverallStatus(IEnumerable<TestConnectionStatus> statusList)
+		public static TestConnectionStatus OverallStatus(params TestConnectionStatus[] statusList)
 		{
 			// Overall status is success only if all are successful.
 			var overallStatus = new TestConnectionStatus {Status = true};

@@ -1,0 +1,19 @@
+#region
+
+using Sellano.vAnalytics.VAS;
+
+#endregion
+
+namespace Sellano.vAnalytics.Collector
+{
+	/// <summary>
+	/// Adds nothing to CodianCdrLogDataCollector; only the type differs.
+	/// </summary>
+	public sealed class McuCdrLogCollector : CodianCdrLogDataCollector
+	{
+		internal McuCdrLogCollector(ViSystem system)
+			: base(system)
+		{
+		}
+	}
+}
