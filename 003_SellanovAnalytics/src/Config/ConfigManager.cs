@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using Sellano.vAnalytics.Collector;
 using Sellano.vAnalytics.Utils;
 using Sellano.vAnalytics.VAS;
-using Sellano.vAnalytics.Logging;
 using Sellano.Common;
 using UnhandledExceptionEventArgs = System.UnhandledExceptionEventArgs;
 using System.Threading;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Sellano.vAnalytics.Config.Core;
 
 namespace Sellano.vAnalytics.Config
 {

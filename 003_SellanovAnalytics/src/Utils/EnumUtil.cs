@@ -8,7 +8,7 @@ namespace Sellano.vAnalytics.Utils
         /// Parsing ignores case. Null or unparseable input returns defaultValue, which is the
         /// enum's zero value when omitted.
         /// </summary>
-        public static T GetEnumValue<T>(string str, T defaultValue = default(T)) where T : struct, IConvertible
+        public static T GetEnumValue<T>(this string str, T defaultValue = default(T)) where T : struct, IConvertible
         {
             Type type = typeof(T);
 

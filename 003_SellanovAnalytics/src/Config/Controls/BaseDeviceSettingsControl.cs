@@ -196,7 +196,7 @@ namespace Sellano.vAnalytics.Config.Controls
 			}
 		}
 
-		protected virtual void LoadValuesFromObject(Entities.Component component) {
+		protected virtual void LoadValuesFromObject(Component component) {
 
 		}
 
@@ -277,7 +277,7 @@ namespace Sellano.vAnalytics.Config.Controls
 			}
 		}
 
-		public virtual DialogResult ShowMessage(string message, string header, MessageBoxButtons buttons) {
+		public virtual DialogResult ShowMessage(string message, string header, MessageBoxButtons buttons = MessageBoxButtons.OK) {
 			return this.RunInUIThread(() => {
 				return MessageBox.Show(ParentComponent.ParentForm, message, header, buttons);
 			}, true);

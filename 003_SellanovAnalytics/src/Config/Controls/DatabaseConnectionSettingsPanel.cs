@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Sellano.vAnalytics.Config.Controls.Common;
 using Sellano.vAnalytics.Config.Validation;
 using Sellano.vAnalytics.Utils;
 using Sellano.vAnalytics.Utils.Extensions;

@@ -10,7 +10,6 @@ using Sellano.vAnalytics.Collector;
 using Sellano.vAnalytics.Config.Attributes;
 using Sellano.vAnalytics.Config.Controls;
 using Sellano.vAnalytics.Config.Interfaces;
-using Sellano.vAnalytics.Config.Local;
 using Sellano.vAnalytics.Config.Validation;
 using Sellano.vAnalytics.Utils;
 using Sellano.vAnalytics.Utils.Extensions;

@@ -9,9 +9,7 @@ using NLog;
 using Sellano.vAnalytics.Config.Controls;
 using Sellano.vAnalytics.Config.Interfaces;
 using Sellano.vAnalytics.Config.Validation;
-using Sellano.vAnalytics.MediaAnalytics;
 using Sellano.vAnalytics.Utils.Extensions;
-using Component = Sellano.vAnalytics.MediaAnalytics.Controls.ArtemisDeviceConfig.Component;
 
 namespace Sellano.vAnalytics.Config.DeviceSettings
 {
@@ -147,7 +145,7 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
         {
             // Any edit to the three fields clears the stage and component validation status, so an
             // earlier result does not stand for changed values.
-            ResetStageValidationStatus(includeComponentValidation: true);
+            ResetStageValidationStatus(resetCurrentStageStatusOnly: false);
         }
     }
 }
