@@ -127,8 +127,9 @@ namespace Sellano.vAnalytics.Service
             {
 
 
+                // Mono on Linux has no message mode; there the pipe runs in byte mode.
                 _serverPipe = new NamedPipeServerStream(serverPipeName, PipeDirection.InOut, 100,
-                PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+                Environment.OSVersion.Platform == PlatformID.Unix ? PipeTransmissionMode.Byte : PipeTransmissionMode.Message, PipeOptions.Asynchronous);
             }
 
 
