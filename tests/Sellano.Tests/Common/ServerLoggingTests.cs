@@ -9,6 +9,8 @@ using Xunit;
 
 namespace Sellano.Tests.Common
 {
+    // AsyncLogger.Instance.Sink is global and ServiceWrapper sets it too: not run beside the back-end tests.
+    [Collection("Backend")]
     public class ServerLoggingTests
     {
         private class Sink : ILogSink
