@@ -9,6 +9,9 @@ using Xunit;
 
 namespace Sellano.Tests.Common
 {
+    // The log sink and level are global, and ServiceWrapper sets itself as the sink: these tests
+    // run in the back-end collection, which runs alone.
+    [Collection("Backend")]
     public class ServerLoggingTests
     {
         private class Sink : ILogSink

@@ -167,7 +167,7 @@ namespace Sellano.Tests
         }
     }
 
-    [CollectionDefinition("Backend")]
+    [CollectionDefinition("Backend", DisableParallelization = true)]
     public class BackendCollection : ICollectionFixture<BackendFixture>
     {
     }
