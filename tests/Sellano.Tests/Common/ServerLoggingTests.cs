@@ -9,7 +9,8 @@ using Xunit;
 
 namespace Sellano.Tests.Common
 {
-    // AsyncLogger.Instance.Sink is global and ServiceWrapper sets it too: not run beside the back-end tests.
+    // The log sink and level are global, and ServiceWrapper sets itself as the sink: these tests
+    // run in the back-end collection, which runs alone.
     [Collection("Backend")]
     public class ServerLoggingTests
     {
