@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using NLog.Common;
 
@@ -8,14 +9,17 @@ namespace Sellano.Common
     /// <summary>
     /// The process-wide queue of log records bound for the server. Records are queued by
     /// ServerLoggingTarget and handed in batches to the Sink on a background thread, so logging
-    /// never waits for the server. Records queue up while no Sink is set; past MaxQueued the
-    /// oldest are dropped. A batch whose delivery throws is dropped (reported to NLog's internal
-    /// log, never to NLog itself, which would feed the failure back into the queue).
+    /// never waits for the server. Records queue up while no Sink is set or while the Sink cannot
+    /// take them (before the login, or while the server is down): a batch whose delivery throws
+    /// goes back to the head of the queue and is tried again after RetryDelay (the failure is
+    /// reported to NLog's internal log, never to NLog itself, which would feed it back into the
+    /// queue). Past MaxQueued the oldest records are dropped.
     /// </summary>
     public class AsyncLogger
     {
         private const int MaxQueued = 10000;
         private const int MaxBatch = 200;
+        private static readonly TimeSpan RetryDelay = TimeSpan.FromSeconds(5);
 
         private static readonly AsyncLogger _instance = new AsyncLogger();
 
@@ -143,18 +147,36 @@ namespace Sellano.Common
                     sink = _sink;
                     _delivering = true;
                 }
+                bool failed = false;
                 try
                 {
                     sink.WriteLog(batch);
                 }
                 catch (Exception e)
                 {
-                    InternalLogger.Warn(e, "{0} log records could not be delivered to the server", batch.Length);
+                    failed = true;
+                    InternalLogger.Warn(e, "{0} log records could not be delivered to the server; trying again in {1}", batch.Length, RetryDelay);
                 }
                 lock (_lock)
                 {
                     _delivering = false;
+                    if (failed)
+                    {
+                        // Back to the head, in their order, before what was queued meanwhile.
+                        var later = _queue.ToArray();
+                        _queue.Clear();
+                        foreach (var message in batch.Concat(later).Skip(Math.Max(0, batch.Length + later.Length - MaxQueued)))
+                        {
+                            _queue.Enqueue(message);
+                        }
+                    }
                     Monitor.PulseAll(_lock);
+                    DateTime retry = DateTime.UtcNow + RetryDelay;
+                    TimeSpan left;
+                    while (failed && !_stopped && (left = retry - DateTime.UtcNow) > TimeSpan.Zero)
+                    {
+                        Monitor.Wait(_lock, left);
+                    }
                 }
             }
         }

@@ -270,9 +270,9 @@ namespace Sellano.vAnalytics.Service
             }
 
             var logConfiguration = new NLog.Config.LoggingConfiguration();
-            // Logs go to a sibling folder. "C:\Data\App\" becomes "C:\Data\App\..\Logs\". An empty
+            // Logs go to a sibling folder. "C:\Data\App\" becomes "C:\Data\App\..\Logs\" ("/" on Unix). An empty
             // home gives a relative file name.
-            var backTrace = !string.IsNullOrWhiteSpace(targetDir) ? targetDir.TrimEnd('"').TrimEnd('\'').TrimEnd('\\').TrimEnd('/') + @"\..\Logs\" : "";
+            var backTrace = !string.IsNullOrWhiteSpace(targetDir) ? targetDir.TrimEnd('"').TrimEnd('\'').TrimEnd('\\').TrimEnd('/') + @"\..\Logs\".Replace('\\', System.IO.Path.DirectorySeparatorChar) : "";
 
             targetDir = backTrace;
 

@@ -130,8 +130,20 @@ namespace BackendServer
                     };
                 }
                 case "vAnalyticsDataCollectorService.getXData":
-                    // The data container's element types carry no fields, so only the mark travels.
-                    return new DataContainer { timeMark = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+                {
+                    // The data container's element types carry no fields, so only the mark and the
+                    // items of xdata.xml travel, when the file changed after the caller's mark.
+                    long mark = FileMark("xdata.xml");
+                    if (long.Parse(text("fromTimeMark")) >= mark)
+                    {
+                        return new DataContainer { timeMark = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+                    }
+                    var document = new XmlDocument();
+                    document.Load(Path.Combine(_data, "xdata.xml"));
+                    var data = SoapServer.Read<DataContainer>(document.DocumentElement);
+                    data.timeMark = mark;
+                    return data;
+                }
                 case "vAnalyticsDataCollectorService.saveSystem":
                 {
                     var system = SoapServer.ReadAll<ViSystem>(call, "system").First();
