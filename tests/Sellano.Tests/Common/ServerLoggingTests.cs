@@ -33,6 +33,9 @@ namespace Sellano.Tests.Common
             ServerLoggingTarget.SetSelectiveTracing(tracing);
             var sink = new Sink();
             AsyncLogger.Instance.Sink = sink;
+            // records an earlier sink could not take are kept for this one
+            AsyncLogger.Instance.Flush(TimeSpan.FromSeconds(10));
+            sink.Messages.Clear();
             log();
             Assert.True(AsyncLogger.Instance.Flush(TimeSpan.FromSeconds(10)));
             return sink.Messages;
