@@ -84,7 +84,8 @@ namespace DeviceServer
 
         /// <summary>
         /// The call an XML body carries: the XML-RPC methodName, the SOAP body's first element, the
-        /// last part of a WebEx bodyContent's xsi:type, or the RMX root and its ACTION's element.
+        /// command a DMA MessageBatch invokes, the last part of a WebEx bodyContent's xsi:type, or
+        /// the RMX root and its ACTION's element.
         /// </summary>
         private static string CallName(XmlDocument xml)
         {
@@ -93,6 +94,8 @@ namespace DeviceServer
                 return root["methodName"]?.InnerText.Trim();
             if (root.LocalName == "Envelope")
                 return root.SelectSingleNode("*[local-name()='Body']/*")?.LocalName;
+            if (root.LocalName == "MessageBatch")
+                return (root.SelectSingleNode("//Atom[@type='String']") ?? root.SelectSingleNode("//Request/@commandId"))?.InnerText.Trim();
             var content = root.SelectSingleNode("//*[local-name()='bodyContent']") as XmlElement;
             if (content != null)
             {
@@ -128,6 +131,7 @@ namespace DeviceServer
 
     /// <summary>
     /// An answer file: an optional status line and headers (up to an empty line), then the body.
+    /// A file without a status line is sent byte for byte (binary answers such as an archive).
     /// The headers Stub-Push and Stub-Ftp are actions of the stand-in, not sent.
     /// </summary>
     public class Answer
@@ -136,6 +140,7 @@ namespace DeviceServer
         public string Reason;
         public List<KeyValuePair<string, string>> Headers = new List<KeyValuePair<string, string>>();
         public string Body;
+        public byte[] Raw;
 
         public Answer(string file)
         {
@@ -143,6 +148,7 @@ namespace DeviceServer
             if (!text.StartsWith("HTTP/"))
             {
                 Body = text;
+                Raw = File.ReadAllBytes(file);
                 return;
             }
             var reader = new StringReader(text);
@@ -216,6 +222,7 @@ namespace DeviceServer
             var request = context.Request;
             var response = context.Response;
             string file = null, body;
+            byte[] raw = null;
             Call call = null;
             try
             {
@@ -241,6 +248,7 @@ namespace DeviceServer
                             response.Headers[header.Key] = header.Value;
                     }
                     body = answer.Body;
+                    raw = answer.Raw;
                     RunActions(call, answer, file);
                 }
             }
@@ -250,7 +258,7 @@ namespace DeviceServer
                 body = e.ToString();
             }
             _log.Request(Address, request, call?.Body, response.StatusCode, file == null ? null : file.Substring(DataDir.Length).TrimStart('/', '\\'));
-            var bytes = Encoding.UTF8.GetBytes(body);
+            var bytes = raw ?? Encoding.UTF8.GetBytes(body);
             response.ContentLength64 = bytes.Length;
             response.OutputStream.Write(bytes, 0, bytes.Length);
             response.Close();

@@ -161,6 +161,7 @@ namespace Sellano.vAnalytics.Collector
             var buffer = Encoding.UTF8.GetBytes(responseString);
             response.ContentLength64 = buffer.Length;
             response.OutputStream.Write(buffer, 0, buffer.Length);
+            response.Close();
         }
 
         public void Dispose()

@@ -205,6 +205,7 @@ namespace Sellano.vAnalytics.Collector
 			response.ContentLength64 = buffer.Length;
 			var output = response.OutputStream;
 			output.Write(buffer, 0, buffer.Length);
+			response.Close();
 		}
 
 		/// <summary>
