@@ -16,7 +16,7 @@ namespace Sellano.vAnalytics.Collector
         internal RprmDataCollector(ViSystem system) : base(system)
         {
             // Defaults to false when the system has no such setting.
-            _dashboardApiEnabled = system.GetConfig<bool>("van.rprm.dashboard.api.enabled", false);
+            _dashboardApiEnabled = system.GetConfig("van.rprm.dashboard.api.enabled", false);
 
             _adapter = new RprmAdapter(Url, this.System.username, this.System.password);
         }

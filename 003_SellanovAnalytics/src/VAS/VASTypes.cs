@@ -235,18 +235,6 @@ namespace Sellano.vAnalytics.VAS {
 			return defaultValue;
 		}
 
-		/// <summary>
-		/// Retrieves a configuration value passed in the system's connection info, converted to T
-		/// </summary>
-		public T GetConfig<T>(string key, T defaultValue) {
-			var value = GetConfigValue(key);
-			try {
-				if (!string.IsNullOrEmpty(value))
-					return (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
-			} catch { /* ignore */ }
-			return defaultValue;
-		}
-
 		IDictionary<string, string> _configMap;
 		public string GetConfigValue(string key) {
 			if (_configMap == null) {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using Sellano.Common;
 using Sellano.vAnalytics;
 using Xunit;
 
@@ -137,6 +138,10 @@ namespace Sellano.Tests
             var field = typeof(ServiceWrapper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
             var old = (ServiceWrapper)field.GetValue(null);
             field.SetValue(null, null);
+            // Log records must not reach the old one after its logout: a call that finds its
+            // session gone logs in again and supersedes the new session.
+            AsyncLogger.Instance.Sink = null;
+            AsyncLogger.Instance.Flush(TimeSpan.FromSeconds(10));
             try
             {
                 old?.Dispose();
