@@ -35,7 +35,7 @@ namespace Sellano.vAnalytics.Config
                 using (Graphics graphics = CreateGraphics())
                 {
                     TextRenderer.DrawText(graphics, _cue, Font, ClientRectangle, SystemColors.GrayText,
-                        TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
+                        TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
                 }
             }
         }

@@ -68,8 +68,8 @@ namespace Sellano.vAnalytics.Config.Validation
         /// </summary>
         private static bool IsValid(object eventSource)
         {
-            // hold the eventname
-            string eventName = "EventValidating";
+            // hold the eventname (Mono's Control names its key field ValidatingEvent)
+            string eventName = Type.GetType("Mono.Runtime") != null ? "ValidatingEvent" : "EventValidating";
             // get the event source's type
             Type eventSrcType = eventSource.GetType();
 

@@ -75,7 +75,7 @@ namespace Sellano.vAnalytics.Utils.Extensions {
         }
 
         /// <summary>
-        /// Returns the updater's result only when already on the UI thread.
+        /// Returns the updater's result, or default(T) when called off the UI thread without forceSynchronous.
         /// </summary>
         public static T RunInUIThread<T>(this Control uiElement, Func<T> updater, bool forceSynchronous = false) {
             if (uiElement == null) {
@@ -84,9 +84,7 @@ namespace Sellano.vAnalytics.Utils.Extensions {
 
             if (uiElement.InvokeRequired) {
                 if (forceSynchronous) {
-                    // The updater's result is dropped here, so callers off the UI thread get
-                    // default(T) even when synchronous.
-                    uiElement.Invoke((Action)(() => { uiElement.RunInUIThread<T>(updater, forceSynchronous); }));
+                    return (T)uiElement.Invoke((Func<T>)(() => uiElement.RunInUIThread<T>(updater, forceSynchronous)));
                 } else {
                     uiElement.BeginInvoke((Action)(() => { uiElement.RunInUIThread<T>(updater, forceSynchronous); }));
                 }
