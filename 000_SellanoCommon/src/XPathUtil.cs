@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
+using System.Xml;
 using System.Xml.XPath;
 
 namespace Sellano.Common
@@ -13,14 +13,14 @@ namespace Sellano.Common
     public static class XPathUtil
     {
         /// <summary>
-        /// Parses the XML text and returns a navigator at its root.
+        /// Parses the XML text and returns an editable navigator at its root (callers add
+        /// attributes and nodes to it, e.g. the utcOffset of a CDR page).
         /// </summary>
         public static XPathNavigator Load(string xml)
         {
-            using (var reader = new StringReader(xml))
-            {
-                return new XPathDocument(reader).CreateNavigator();
-            }
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.CreateNavigator();
         }
 
         /// <summary>

@@ -158,6 +158,7 @@ namespace Sellano.vAnalytics.Collector
             // write.
             resp.ContentLength64 = buf.Length;
             resp.OutputStream.Write(buf, 0, buf.Length);
+            resp.Close();
         }
 
         public void Dispose()

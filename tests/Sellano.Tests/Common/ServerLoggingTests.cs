@@ -9,6 +9,8 @@ using Xunit;
 
 namespace Sellano.Tests.Common
 {
+    // with the collector's tests, whose log records would reach this test's sink
+    [Collection("Backend")]
     public class ServerLoggingTests
     {
         private class Sink : ILogSink

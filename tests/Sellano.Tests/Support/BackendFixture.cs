@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using Sellano.Common;
 using Sellano.vAnalytics;
 using Xunit;
 
@@ -137,6 +138,10 @@ namespace Sellano.Tests
             var field = typeof(ServiceWrapper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
             var old = (ServiceWrapper)field.GetValue(null);
             field.SetValue(null, null);
+            // no log batch may reach the old session while it logs out: "Session expired" would log
+            // it in again and end the new wrapper's session
+            AsyncLogger.Instance.Sink = null;
+            AsyncLogger.Instance.Flush(TimeSpan.FromSeconds(10));
             try
             {
                 old?.Dispose();
