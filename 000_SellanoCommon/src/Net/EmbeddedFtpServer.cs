@@ -54,7 +54,7 @@ namespace Sellano.Common.Net
         }
 
         /// <summary>
-        /// Starts listening unless already started.
+        /// Starts listening unless already started; throws when port 21 cannot be listened on.
         /// </summary>
         public void Start()
         {
@@ -73,6 +73,15 @@ namespace Sellano.Common.Net
                 _services = services.BuildServiceProvider();
                 _host = _services.GetRequiredService<IFtpServerHost>();
                 _host.StartAsync(CancellationToken.None).Wait();
+                // A port in use fails only the server's background listener, which Stop would rethrow;
+                // instead Start fails and stays unstarted, so that the next Start tries again.
+                if (!_services.GetRequiredService<IFtpServer>().Ready)
+                {
+                    _services.Dispose();
+                    _host = null;
+                    _services = null;
+                    throw new IOException("Embedded ftp server cannot listen on port " + Port);
+                }
                 Logger.Info("Embedded ftp server listening on port {0}", Port);
             }
         }

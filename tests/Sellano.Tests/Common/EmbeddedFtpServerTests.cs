@@ -1,11 +1,14 @@
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using Sellano.Common.Net;
 using Xunit;
 
 namespace Sellano.Tests.Common
 {
+    // Not in parallel with the CUCM CDR tests, which upload to the same server (tests/Sellano.Tests/Devices/CucmTests.cs).
+    [Collection("Backend")]
     public class EmbeddedFtpServerTests
     {
         private static FtpStatusCode Upload(string fileName, string password, byte[] data)
@@ -65,6 +68,26 @@ namespace Sellano.Tests.Common
             {
                 EmbeddedFtpServer.Instance.OnUpload -= handler;
             }
+        }
+
+        [Fact]
+        public void StartFailsWhilePort21IsTakenAndListensOnceItIsFree()
+        {
+            var server = EmbeddedFtpServer.Instance;
+            server.Stop();
+            var other = new TcpListener(IPAddress.Any, 21);
+            other.Start();
+            try
+            {
+                Assert.Throws<IOException>(() => server.Start());
+                server.Stop();
+            }
+            finally
+            {
+                other.Stop();
+            }
+            server.Start();
+            Assert.Equal(FtpStatusCode.ClosingData, Upload("x.txt", server.Password, new byte[] { 1 }));
         }
     }
 }
