@@ -19,6 +19,7 @@ namespace Sellano.Tests
     /// service-mode ServiceWrapper in. In those files the device ports 181nn become the stand-in's
     /// port and the HTTP receivers' port 18180 (van.http.listener.port) another free port; a data
     /// folder with a START file (pushes when the stand-in starts) is copied with START rewritten.
+    /// A family whose devices answer from another data folder names it in deviceData.
     /// </summary>
     public sealed class DeviceFamily : IDisposable
     {
@@ -34,12 +35,12 @@ namespace Sellano.Tests
 
         internal ServiceWrapper Service { get; }
 
-        public DeviceFamily(BackendFixture backend, string family, bool start = true)
+        public DeviceFamily(BackendFixture backend, string family, bool start = true, string deviceData = null)
         {
             _backend = backend;
             _before = backend.Output("documents").Concat(backend.Output("realtime")).ToArray();
             LogFile = Path.Combine(backend.Root, family + "-" + Port + ".log");
-            _data = Path.Combine(BackendFixture.RepoRoot, "stubs", "DeviceServer", "data", family);
+            _data = Path.Combine(BackendFixture.RepoRoot, "stubs", "DeviceServer", "data", deviceData ?? family);
             if (File.Exists(Path.Combine(_data, "START")))
             {
                 var copy = Path.Combine(backend.Root, family + "-" + Port);
