@@ -65,7 +65,7 @@ namespace Sellano.Tests.Devices
                 .Replace("127.0.0.1:8082", "127.0.0.1:" + _port).Replace("<id>12</id>", "<id>" + _port + "</id>"));
             var service = _backend.NewServiceWrapper(config: false);
             service.Login();
-            return service.GetAllSystems().Single();
+            return service.GetAllSystems().Single(s => s.id == _port);
         }
 
         private static void WaitFor(Func<bool> condition, int seconds = 20)
