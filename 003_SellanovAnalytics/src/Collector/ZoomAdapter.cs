@@ -1119,7 +1119,7 @@ namespace Sellano.vAnalytics.Collector
                     }
                     using (Stream content = httpResponse.GetResponseStream())
                     {
-                        content.Position = 0;
+                        if (content.CanSeek) content.Position = 0;
                         var responseString = new StreamReader(content).ReadToEnd();
                         if (!string.IsNullOrEmpty(responseString))
                         {

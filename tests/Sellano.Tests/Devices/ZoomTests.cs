@@ -1,0 +1,76 @@
+using System.Linq;
+using Sellano.vAnalytics.Collector;
+using Sellano.vAnalytics.RealTime;
+using Xunit;
+
+namespace Sellano.Tests.Devices
+{
+    /// <summary>
+    /// Zoom v1 (form POSTs answered with XML) against stubs/DeviceServer/data/zoom: the first
+    /// past-meetings call there answers 429 with the API overuse error.
+    /// </summary>
+    [Collection("Backend")]
+    public class ZoomTests
+    {
+        private readonly BackendFixture _backend;
+
+        public ZoomTests(BackendFixture backend)
+        {
+            _backend = backend;
+        }
+
+        [Fact]
+        public void CdrLogRetriesAfterOveruseAndReadsEveryPage()
+        {
+            using (var device = new DeviceStandIn(_backend, "zoom"))
+            {
+                var collector = CollectorFactory.CreateCollectorsForSystem(device.System("ZOOM")).OfType<ZoomCdrLogCollector>().Single();
+                collector.Poll();
+
+                var docs = device.Uploaded("documents", 3);
+                var meetings = docs.Single(d => d.Contains("Zoom 1:meetings"));
+                // both pages, with their details and the participants' QoS
+                Assert.Contains("<uuid>pastAAA1</uuid>", meetings);
+                Assert.Contains("<uuid>pastBBB2</uuid>", meetings);
+                Assert.Contains("<user_name>Board Room</user_name>", meetings);
+                Assert.Contains("<frame_rate>30 fps</frame_rate>", meetings);
+                Assert.Contains(docs, d => d.Contains("Zoom 1:webinars") && d.Contains("<uuid>webDDD4</uuid>"));
+                Assert.Contains(docs, d => d.Contains("Zoom 1:crcPortUsage") && d.Contains("<max_usage>2</max_usage>"));
+                Assert.Contains(device.Requests(), r => r.Contains("/v1/metrics/meetings -> 429"));
+            }
+        }
+
+        [Fact]
+        public void StatusUploadsRoomsUsersAndGroups()
+        {
+            using (var device = new DeviceStandIn(_backend, "zoom"))
+            {
+                var collector = CollectorFactory.CreateCollectorsForSystem(device.System("ZOOM")).OfType<ZoomStatusCollector>().Single();
+                collector.Poll();
+
+                var docs = device.Uploaded("documents", 3);
+                Assert.Contains(docs, d => d.Contains("Zoom 1:zoomRooms") && d.Contains("<status>In Meeting</status>"));
+                Assert.Contains(docs, d => d.Contains("Zoom 1:users") && d.Contains("<pmi>5550001002</pmi>"));
+                Assert.Contains(docs, d => d.Contains("Zoom 1:groups") && d.Contains("<email>bob@example.test</email>"));
+            }
+        }
+
+        [Fact]
+        public void RealTimeUploadsLiveMeetingAndZoomRoomReport()
+        {
+            using (var device = new DeviceStandIn(_backend, "zoom"))
+            {
+                var system = device.System("ZOOM");
+                device.LoadEndpoints();
+                var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(system).Single();
+                collector.Poll();
+
+                var frames = device.Uploaded("realtime", 2, "*-system.json");
+                Assert.Contains(frames, f => f.Contains("\"CrcPortNow\":1") && f.Contains("\"CrcPortLimit\":10"));
+                Assert.Contains(frames, f => f.Contains("detail-key") && f.Contains("liveCCC3"));
+                var vmon = device.Uploaded("realtime", 1, "*-vmon.json").Single();
+                Assert.Contains("\"id\":11,\"status\":\"InCall\"", vmon);
+            }
+        }
+    }
+}
