@@ -23,7 +23,7 @@ namespace DeviceServer
         {
             if (args.Length < 2 || args.Skip(1).Any(a => !a.Contains("=")))
             {
-                Console.Error.WriteLine("usage: DeviceServer.exe <log file> [<host>:]<port>=<data dir> [[<host>:]<port>=<data dir> ...]");
+                Console.Error.WriteLine("usage: DeviceServer.exe <log file> [https://][<host>:]<port>=<data dir> [[<host>:]<port>=<data dir> ...]");
                 return 1;
             }
 
@@ -34,7 +34,7 @@ namespace DeviceServer
                 var address = arg.Substring(0, split).Contains(":") ? arg.Substring(0, split) : "127.0.0.1:" + arg.Substring(0, split);
                 var device = new DeviceListener(address, arg.Substring(split + 1), log);
                 device.Start();
-                Console.WriteLine("Device stand-in listening on http://{0}/ from {1}", address, device.DataDir);
+                Console.WriteLine("Device stand-in listening on {0}/ from {1}", address.StartsWith("https://") ? address : "http://" + address, device.DataDir);
             }
             Thread.Sleep(Timeout.Infinite);
             return 0;
@@ -180,7 +180,8 @@ namespace DeviceServer
 
     /// <summary>
     /// One device: an HttpListener on 127.0.0.1 and a port, answering from one data folder. With a
-    /// host name (which the run points at 127.0.0.1), it answers requests for that host only.
+    /// host name (which the run points at 127.0.0.1), it answers requests for that host only; with
+    /// https://host:port, over TLS (Mono takes the certificate from ~/.config/.mono/httplistener).
     /// </summary>
     public class DeviceListener
     {
@@ -195,7 +196,7 @@ namespace DeviceServer
             Address = address;
             DataDir = dataDir;
             _log = log;
-            _listener.Prefixes.Add(string.Format("http://{0}/", address));
+            _listener.Prefixes.Add(address.StartsWith("https://") ? address + "/" : string.Format("http://{0}/", address));
         }
 
         public void Start()

@@ -63,17 +63,19 @@ namespace Sellano.Tests.Devices
             using (var device = new DeviceStandIn(_backend, "pexip"))
             {
                 device.LoadEndpoints();
-                var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(device.System("PEXIP")).Single();
-                collector.Poll();
+                using (var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(device.System("PEXIP")).Single())
+                {
+                    collector.Poll();
 
-                var frames = device.Uploaded("realtime", 2, "*-system.json");
-                Assert.Contains(frames, f => f.Contains("\"VideoPortNow\":2,\"VideoPortLimit\":20,\"AudioPortHardwareLimit\":100"));
-                var detail = frames.Single(f => f.Contains("detail-key"));
-                Assert.Contains("\"RemoteAddress\":\"guest@example.test\"", detail);
-                Assert.Contains("\"Codec\":\"H264\"", detail);
-                // Room A is in the call, Room B only registered
-                Assert.Equal(PresenceStatus.InCall, AliasPresenceManager.Instance.Status("room.a@example.test"));
-                Assert.Equal(PresenceStatus.Available, AliasPresenceManager.Instance.Status("room.b@example.test"));
+                    var frames = device.Uploaded("realtime", 2, "*-system.json");
+                    Assert.Contains(frames, f => f.Contains("\"VideoPortNow\":2,\"VideoPortLimit\":20,\"AudioPortHardwareLimit\":100"));
+                    var detail = frames.Single(f => f.Contains("detail-key"));
+                    Assert.Contains("\"RemoteAddress\":\"guest@example.test\"", detail);
+                    Assert.Contains("\"Codec\":\"H264\"", detail);
+                    // Room A is in the call, Room B only registered
+                    Assert.Equal(PresenceStatus.InCall, AliasPresenceManager.Instance.Status("room.a@example.test"));
+                    Assert.Equal(PresenceStatus.Available, AliasPresenceManager.Instance.Status("room.b@example.test"));
+                }
             }
         }
     }

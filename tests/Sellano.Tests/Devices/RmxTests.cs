@@ -44,15 +44,17 @@ namespace Sellano.Tests.Devices
         {
             using (var device = new DeviceStandIn(_backend, "rmx"))
             {
-                var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(device.System("RMX")).Single();
-                collector.Poll();
+                using (var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(device.System("RMX")).Single())
+                {
+                    collector.Poll();
 
-                var frames = device.Uploaded("realtime", 2, "*-system.json");
-                Assert.Contains(frames, f => f.Contains("\"SoftwareVersion\":\"8.7.4.112\",\"VideoPortLimit\":30,\"AudioOnlyPortLimit\":60,\"VideoPortNow\":2,\"AudioOnlyPortNow\":1"));
-                var detail = frames.Single(f => f.Contains("detail-key"));
-                Assert.Contains("\"RemoteAddress\":\"room.a@example.test\"", detail);
-                Assert.Contains("\"name\":\"Room B\"", detail);
-                Assert.DoesNotContain("Dialing out", detail);
+                    var frames = device.Uploaded("realtime", 2, "*-system.json");
+                    Assert.Contains(frames, f => f.Contains("\"SoftwareVersion\":\"8.7.4.112\",\"VideoPortLimit\":30,\"AudioOnlyPortLimit\":60,\"VideoPortNow\":2,\"AudioOnlyPortNow\":1"));
+                    var detail = frames.Single(f => f.Contains("detail-key"));
+                    Assert.Contains("\"RemoteAddress\":\"room.a@example.test\"", detail);
+                    Assert.Contains("\"name\":\"Room B\"", detail);
+                    Assert.DoesNotContain("Dialing out", detail);
+                }
             }
         }
 

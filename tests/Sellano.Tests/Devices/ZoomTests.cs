@@ -62,14 +62,16 @@ namespace Sellano.Tests.Devices
             {
                 var system = device.System("ZOOM");
                 device.LoadEndpoints();
-                var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(system).Single();
-                collector.Poll();
+                using (var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(system).Single())
+                {
+                    collector.Poll();
 
-                var frames = device.Uploaded("realtime", 2, "*-system.json");
-                Assert.Contains(frames, f => f.Contains("\"CrcPortNow\":1") && f.Contains("\"CrcPortLimit\":10"));
-                Assert.Contains(frames, f => f.Contains("detail-key") && f.Contains("liveCCC3"));
-                var vmon = device.Uploaded("realtime", 1, "*-vmon.json").Single();
-                Assert.Contains("\"id\":11,\"status\":\"InCall\"", vmon);
+                    var frames = device.Uploaded("realtime", 2, "*-system.json");
+                    Assert.Contains(frames, f => f.Contains("\"CrcPortNow\":1") && f.Contains("\"CrcPortLimit\":10"));
+                    Assert.Contains(frames, f => f.Contains("detail-key") && f.Contains("liveCCC3"));
+                    var vmon = device.Uploaded("realtime", 1, "*-vmon.json").Single();
+                    Assert.Contains("\"id\":11,\"status\":\"InCall\"", vmon);
+                }
             }
         }
     }
