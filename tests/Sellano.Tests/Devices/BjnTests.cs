@@ -40,9 +40,9 @@ namespace Sellano.Tests.Devices
             _backend = backend;
         }
 
-        private DeviceStandIn Start()
+        private DeviceFamily Start()
         {
-            var device = new DeviceStandIn(_backend, "bjn");
+            var device = new DeviceFamily(_backend, "bjn");
             ToStandIn.Target = "http://127.0.0.1:" + device.Port;
             return device;
         }
@@ -52,7 +52,7 @@ namespace Sellano.Tests.Devices
         {
             using (var device = Start())
             {
-                var collector = CollectorFactory.CreateCollectorsForSystem(device.System("BJN")).OfType<BjnCdrLogCollector>().Single();
+                var collector = device.Collector<BjnCdrLogCollector>("BJN");
                 collector.Poll();
 
                 var meetings = device.Uploaded("documents", 1).Single();

@@ -23,9 +23,9 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void CdrLogUploadsHistoryOfEveryPageWithForwardMark()
         {
-            using (var device = new DeviceStandIn(_backend, "pexip"))
+            using (var device = new DeviceFamily(_backend, "pexip"))
             {
-                var collector = CollectorFactory.CreateCollectorsForSystem(device.System("PEXIP")).OfType<PexipCdrLogCollector>().Single();
+                var collector = device.Collector<PexipCdrLogCollector>("PEXIP");
                 collector.Poll();
 
                 var docs = device.Uploaded("documents", 2);
@@ -40,7 +40,7 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void StatusUploadsConfigurationAndBackplaneStreams()
         {
-            using (var device = new DeviceStandIn(_backend, "pexip"))
+            using (var device = new DeviceFamily(_backend, "pexip"))
             {
                 var system = device.System("PEXIP");
                 Assert.True(CollectorFactory.TestConnectionToSystem(system).Status);
@@ -60,9 +60,9 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void RealTimeUploadsLicensingLocationsParticipantsAndPresence()
         {
-            using (var device = new DeviceStandIn(_backend, "pexip"))
+            using (var device = new DeviceFamily(_backend, "pexip"))
             {
-                device.LoadEndpoints();
+                device.TrackPresence();
                 using (var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(device.System("PEXIP")).Single())
                 {
                     collector.Poll();

@@ -21,9 +21,9 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void CdrLogUploadsFinishedCdrsThenEmptyMark()
         {
-            using (var device = new DeviceStandIn(_backend, "rmx"))
+            using (var device = new DeviceFamily(_backend, "rmx"))
             {
-                var collector = CollectorFactory.CreateCollectorsForSystem(device.System("RMX")).OfType<RmxCdrLogCollector>().Single();
+                var collector = device.Collector<RmxCdrLogCollector>("RMX");
                 collector.Poll();
                 var cdrs = device.Uploaded("documents", 1).Single();
                 Assert.Contains("<name>RMX 1:CdrLog</name>", cdrs);
@@ -42,7 +42,7 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void RealTimeUploadsPortsAndConnectedParticipants()
         {
-            using (var device = new DeviceStandIn(_backend, "rmx"))
+            using (var device = new DeviceFamily(_backend, "rmx"))
             {
                 using (var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(device.System("RMX")).Single())
                 {
@@ -61,7 +61,7 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void LoginRefusedIsAnRmxError()
         {
-            using (var device = new DeviceStandIn(_backend, "rmx"))
+            using (var device = new DeviceFamily(_backend, "rmx"))
             {
                 var system = device.System("RMX");
                 system.password = "wrong";

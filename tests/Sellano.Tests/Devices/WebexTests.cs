@@ -21,7 +21,7 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void DataUploadsSiteMeetingTypesUsersInPagesAndVersion()
         {
-            using (var device = new DeviceStandIn(_backend, "webex"))
+            using (var device = new DeviceFamily(_backend, "webex"))
             {
                 var collector = CollectorFactory.CreateCollectorsForSystem(device.System("WEBEX")).Single(c => c.GetType() == typeof(WebexDataCollector));
                 collector.Poll();
@@ -39,9 +39,9 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void CdrDataUploadsHistoryThenSnapshots()
         {
-            using (var device = new DeviceStandIn(_backend, "webex"))
+            using (var device = new DeviceFamily(_backend, "webex"))
             {
-                var collector = CollectorFactory.CreateCollectorsForSystem(device.System("WEBEX")).OfType<WebexCdrDataCollector>().Single();
+                var collector = device.Collector<WebexCdrDataCollector>("WEBEX");
                 collector.Poll();
 
                 var docs = device.Uploaded("documents", 18);
@@ -56,7 +56,7 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void TestConnectionFailsOnFailureAnswer()
         {
-            using (var device = new DeviceStandIn(_backend, "webex"))
+            using (var device = new DeviceFamily(_backend, "webex"))
             {
                 var system = device.System("WEBEX");
                 Assert.True(CollectorFactory.TestConnectionToSystem(system).Status);

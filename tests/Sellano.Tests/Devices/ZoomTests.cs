@@ -22,9 +22,9 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void CdrLogRetriesAfterOveruseAndReadsEveryPage()
         {
-            using (var device = new DeviceStandIn(_backend, "zoom"))
+            using (var device = new DeviceFamily(_backend, "zoom"))
             {
-                var collector = CollectorFactory.CreateCollectorsForSystem(device.System("ZOOM")).OfType<ZoomCdrLogCollector>().Single();
+                var collector = device.Collector<ZoomCdrLogCollector>("ZOOM");
                 collector.Poll();
 
                 var docs = device.Uploaded("documents", 3);
@@ -43,9 +43,9 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void StatusUploadsRoomsUsersAndGroups()
         {
-            using (var device = new DeviceStandIn(_backend, "zoom"))
+            using (var device = new DeviceFamily(_backend, "zoom"))
             {
-                var collector = CollectorFactory.CreateCollectorsForSystem(device.System("ZOOM")).OfType<ZoomStatusCollector>().Single();
+                var collector = device.Collector<ZoomStatusCollector>("ZOOM");
                 collector.Poll();
 
                 var docs = device.Uploaded("documents", 3);
@@ -58,10 +58,10 @@ namespace Sellano.Tests.Devices
         [Fact]
         public void RealTimeUploadsLiveMeetingAndZoomRoomReport()
         {
-            using (var device = new DeviceStandIn(_backend, "zoom"))
+            using (var device = new DeviceFamily(_backend, "zoom"))
             {
                 var system = device.System("ZOOM");
-                device.LoadEndpoints();
+                device.TrackPresence();
                 using (var collector = RealTimeCollectorFactory.CreateCollectorsForSystem(system).Single())
                 {
                     collector.Poll();
