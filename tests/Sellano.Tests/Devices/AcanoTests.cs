@@ -60,7 +60,8 @@ namespace Sellano.Tests.Devices
         {
             _acano.Start();
             var system = _acano.System("ACANO");
-            system.connInfo += "rt.detail.refresh.interval=1;";
+            // its own key frame interval: the global one is set only by CollectorManager or an earlier test
+            system.connInfo += "rt.detail.refresh.interval=1;van.rdr.keyFrame.intervalSec=600;";
             using (var rt = RealTimeCollectorFactory.CreateCollectorsForSystem(system).Single())
             {
                 rt.Poll();

@@ -74,6 +74,8 @@ namespace Sellano.Tests.Devices
         public void CtpsUploadsStatusAndFramesWithDiagnosticsPushedBack()
         {
             var tps = System("CTPS");
+            // every poll a key frame (with all participants), whatever an earlier test left as the global interval
+            tps.connInfo += ";van.rdr.keyFrame.intervalSec=0";
             CollectorFactory.CreateCollectorsForSystem(tps).ForEach(c => c.Poll());
             var docs = Uploaded("documents", 4);
             Assert.Contains(docs, d => d.Contains("TPS 1:status:SystemInfo") && d.Contains("standalone"));

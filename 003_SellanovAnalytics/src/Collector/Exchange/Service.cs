@@ -115,7 +115,7 @@ namespace Sellano.vAnalytics.Collector.Exchange
             public DateTime SrvInstanceExpiry = DateTime.Now.AddDays(1);
         }
         /// <summary>
-        /// Writes are serialized by a lock that is shared across all instances.
+        /// Reads and writes are serialized by a lock that is shared across all instances.
         /// </summary>
         internal class ServiceCache
         {
@@ -141,7 +141,10 @@ namespace Sellano.vAnalytics.Collector.Exchange
             public ExchangeService Get(string user)
             {
                 SvcInstanceHolder holder;
-                if (this._cache.TryGetValue(user, out holder))
+                bool found;
+                // The calendar queries run in parallel: a read while another thread adds can throw.
+                lock (CacheLock) found = this._cache.TryGetValue(user, out holder);
+                if (found)
                 {
                     if (holder.AutoDiscoverUrl != null)
                     {
