@@ -62,7 +62,7 @@ namespace Sellano.vAnalytics.Collector
                     // The trailing separator stops a sibling such as "Download2" from passing the
                     // prefix test. For example, with base "C:\data\Download\", the name "..\x"
                     // resolves to "C:\data\x" and is rejected.
-                    var baseDir = Path.GetFullPath(_dnFolder).TrimEnd('\\') + "\\";
+                    var baseDir = Path.GetFullPath(_dnFolder).TrimEnd('\\', Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                     var path = Path.GetFullPath(_dnFolder + "\\" + documentDn.name);
                     if (!path.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
                     {

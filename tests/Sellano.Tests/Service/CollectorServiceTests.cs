@@ -83,6 +83,9 @@ namespace Sellano.Tests.Service
             string upload = Path.Combine(_backend.Root, instance, "custom") + @"\Upload";
             Directory.CreateDirectory(upload);
             File.WriteAllText(Path.Combine(upload, instance + ".txt"), "custom data");
+            string downloads = Path.Combine(_backend.DataDir, "downloads");
+            Directory.CreateDirectory(downloads);
+            File.WriteAllText(Path.Combine(downloads, instance + ".dl"), "from the server");
             _backend.WriteData("config.xml", Config("van.rdr.enabled", "false", "van.customData.pollingCycle", "0000I0001",
                 "van.customData.path", Path.Combine(_backend.Root, instance, "custom")));
 
@@ -93,9 +96,11 @@ namespace Sellano.Tests.Service
                 // The schedule's first run is on the next full minute.
                 Assert.NotNull(Uploaded(instance + ".txt", "custom data", 90));
                 Assert.Empty(Directory.GetFiles(upload));
+                Assert.Equal("from the server", File.ReadAllText(Path.Combine(_backend.Root, instance, "custom", "Download", instance + ".dl")));
             }
             finally
             {
+                Directory.Delete(downloads, true);
                 Assert.True(service.Stop(30000));
                 RestoreData("config.xml");
             }
