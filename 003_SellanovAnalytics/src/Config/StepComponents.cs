@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Sellano.vAnalytics.Config.Validation;
 
 namespace Sellano.vAnalytics.Config
 {
@@ -77,7 +78,7 @@ namespace Sellano.vAnalytics.Config
             }
             catch (Exception ex)
             {
-                new ErrorMessageBox { Exception = ex, MessageHeaderLabelText = "Component retrieval was unsuccessful with the following message:" }.ShowDialog();
+                ControlValidation.ShowError(ex, "Component retrieval was unsuccessful with the following message:");
             }
             finally
             {
