@@ -90,6 +90,15 @@ namespace Microsoft.Exchange.WebServices.Data
             return mailbox;
         }
 
+        /// <summary>The appointment with this id in the mailbox.</summary>
+        internal static XElement FindAppointment(XElement mailbox, string id)
+        {
+            var element = mailbox.Elements("appointment").FirstOrDefault(a => (string)a.Attribute("id") == id);
+            if (element == null)
+                throw new ServiceResponseException(string.Format("The specified object was not found in the store: {0}", id));
+            return element;
+        }
+
         internal XElement[] RoomLists()
         {
             return _root.Elements("roomList").ToArray();

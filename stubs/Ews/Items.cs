@@ -201,11 +201,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
         private XElement Fetch()
         {
-            var mailbox = CalendarStore.Open(Service).ActingMailbox(Service, Mailbox);
-            var element = mailbox.Elements("appointment").FirstOrDefault(a => (string)a.Attribute("id") == Id.UniqueId);
-            if (element == null)
-                throw new ServiceResponseException(string.Format("The specified object was not found in the store: {0}", Id.UniqueId));
-            return element;
+            return CalendarStore.FindAppointment(CalendarStore.Open(Service).ActingMailbox(Service, Mailbox), Id.UniqueId);
         }
     }
 
@@ -241,10 +237,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public static Appointment Bind(ExchangeService service, ItemId id)
         {
             var mailbox = CalendarStore.Open(service).ActingMailbox(service, null);
-            var element = mailbox.Elements("appointment").FirstOrDefault(a => (string)a.Attribute("id") == id.UniqueId);
-            if (element == null)
-                throw new ServiceResponseException(string.Format("The specified object was not found in the store: {0}", id.UniqueId));
-            return new Appointment(service, (string)mailbox.Attribute("address"), element);
+            return new Appointment(service, (string)mailbox.Attribute("address"), CalendarStore.FindAppointment(mailbox, id.UniqueId));
         }
 
         internal override void Read(XElement element)
