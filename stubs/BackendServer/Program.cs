@@ -64,11 +64,6 @@ namespace BackendServer
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        public void Stop()
-        {
-            _listener.Close();
-        }
-
         private void Serve()
         {
             while (_listener.IsListening)
