@@ -10,15 +10,15 @@ using System.Xml.Serialization;
 [System.ComponentModel.DesignerCategoryAttribute("code")]
 public class QualityType {
     
-    private QualityEndPointType fromField;
+    private EndPointType fromField;
     
-    private QualityEndPointType toField;
+    private EndPointType toField;
     
     private QualityPropertiesType propertiesField;
     
     private ConnectionModalities typeField;
     
-    public QualityEndPointType From {
+    public EndPointType From {
         get {
             return this.fromField;
         }
@@ -27,7 +27,7 @@ public class QualityType {
         }
     }
     
-    public QualityEndPointType To {
+    public EndPointType To {
         get {
             return this.toField;
         }
@@ -52,36 +52,6 @@ public class QualityType {
         }
         set {
             this.typeField = value;
-        }
-    }
-}
-
-[System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.17929")]
-[System.SerializableAttribute()]
-[System.Diagnostics.DebuggerStepThroughAttribute()]
-[System.ComponentModel.DesignerCategoryAttribute("code")]
-public class QualityEndPointType {
-    
-    private string ePIdField;
-    
-    private string uRIField;
-    
-    public string EPId {
-        get {
-            return this.ePIdField;
-        }
-        set {
-            this.ePIdField = value;
-        }
-    }
-    
-    [System.Xml.Serialization.XmlElementAttribute(DataType="anyURI")]
-    public string URI {
-        get {
-            return this.uRIField;
-        }
-        set {
-            this.uRIField = value;
         }
     }
 }
