@@ -155,8 +155,7 @@ namespace Sellano.Common
             }
             if (!string.IsNullOrEmpty(Username))
             {
-                string token = Convert.ToBase64String(Encoding.UTF8.GetBytes(Username + ":" + (Password ?? string.Empty)));
-                request.Headers[HttpRequestHeader.Authorization] = "Basic " + token;
+                request.Headers[HttpRequestHeader.Authorization] = "Basic " + StringUtil.Base64Encode(Username + ":" + Password);
             }
             foreach (string header in headers ?? new string[0])
             {
