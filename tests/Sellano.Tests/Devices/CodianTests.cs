@@ -44,7 +44,7 @@ namespace Sellano.Tests.Devices
 
             _log = Path.Combine(backend.Root, "codian-" + ports[0] + ".log");
             var data = Path.Combine(BackendFixture.RepoRoot, "stubs", "DeviceServer", "data", "codian");
-            _device = BackendFixture.StartProgram(Path.Combine(BackendFixture.RepoRoot, "stubs", "DeviceServer", "bin", "Debug", "net48", "DeviceServer.exe"),
+            _device = BackendFixture.StartStandIn("DeviceServer",
                 "\"" + _log + "\" " + string.Join(" ", Devices.Select((d, i) => ports[i] + "=\"" + Path.Combine(data, d) + "\"")));
             Array.ForEach(ports, BackendFixture.WaitForPort);
         }
@@ -59,13 +59,13 @@ namespace Sellano.Tests.Devices
                 rt.Poll();
             }
 
-            var docs = Uploaded("documents", 5);
+            var docs = _backend.Uploaded(_before, "documents", 5);
             Assert.Contains(docs, d => d.Contains("MCU 1:status:DeviceQuery") && d.Contains("SN4510A001"));
             Assert.Contains(docs, d => d.Contains("MCU 1:status:SystemInfo"));
             Assert.Contains(docs, d => d.Contains("MCU 1:status:configuration") && d.Contains("<conferenceDefaults"));
             Assert.Contains(docs, d => d.Contains("MCU 1:0-6") && d.Contains("nextIndex=6;") && d.Contains("utcOffset="));
             Assert.Contains(docs, d => d.Contains("MCU 1:6-10") && d.Contains("nextIndex=10;"));
-            var frames = Uploaded("realtime", 2, "*-system.json");
+            var frames = _backend.Uploaded(_before, "realtime", 2, "*-system.json");
             Assert.Contains(frames, f => f.Contains("\"VideoPortLimit\":20") && f.Contains("\"VideoPortNow\":2") && f.Contains("\"AudioOnlyPortNow\":1"));
             Assert.Contains(frames, f => f.Contains("detail-key") && f.Contains("\"Alias\":\"881002\"") && f.Contains("carol.example.test"));
         }
@@ -77,25 +77,25 @@ namespace Sellano.Tests.Devices
             // every poll a key frame (with all participants), whatever an earlier test left as the global interval
             tps.connInfo += ";van.rdr.keyFrame.intervalSec=0";
             CollectorFactory.CreateCollectorsForSystem(tps).ForEach(c => c.Poll());
-            var docs = Uploaded("documents", 4);
+            var docs = _backend.Uploaded(_before, "documents", 4);
             Assert.Contains(docs, d => d.Contains("TPS 1:status:SystemInfo") && d.Contains("standalone"));
             Assert.Contains(docs, d => d.Contains("TPS 1:5-8") && d.Contains("nextIndex=8;"));
 
             using (var rt = RealTimeCollectorFactory.CreateCollectorsForSystem(tps).Single())
             {
                 rt.Poll();
-                Assert.Contains(Uploaded("realtime", 2, "*-system.json"), f => f.Contains("detail-key") && f.Contains("p-2002-1") && !f.Contains("RxVideo"));
+                Assert.Contains(_backend.Uploaded(_before, "realtime", 2, "*-system.json"), f => f.Contains("detail-key") && f.Contains("p-2002-1") && !f.Contains("RxVideo"));
                 // the device pushes each participant's diagnostics to /adr/ctps/2; a later poll sends the
                 // channels of all three
                 var until = DateTime.Now.AddSeconds(30);
-                while (!Uploaded("realtime", 0).Any(f => Regex.Matches(f, "\"RxVideo\":{\"Codec\":\"H.264\"").Count == 3) && DateTime.Now < until)
+                while (!_backend.Uploaded(_before, "realtime", 0).Any(f => Regex.Matches(f, "\"RxVideo\":{\"Codec\":\"H.264\"").Count == 3) && DateTime.Now < until)
                 {
                     Thread.Sleep(500);
                     rt.Poll();
                 }
             }
             Assert.Contains(Requests(), r => r.Contains("PUSH http://127.0.0.1:") && r.Contains("/adr/ctps/2 diagnostics/p-2002-1.xml -> 200"));
-            Assert.Contains(Uploaded("realtime", 0), f => Regex.Matches(f, "\"Resolution\":\"1920x1080\"").Count == 6);
+            Assert.Contains(_backend.Uploaded(_before, "realtime", 0), f => Regex.Matches(f, "\"Resolution\":\"1920x1080\"").Count == 6);
         }
 
         [Fact]
@@ -109,7 +109,7 @@ namespace Sellano.Tests.Devices
             }
 
             // two video participants plus one content port for their conference, one audio-only
-            Assert.Contains(Uploaded("realtime", 1, "*-system.json"), f => f.Contains("\"Model\":\"TelePresence Conductor\"") &&
+            Assert.Contains(_backend.Uploaded(_before, "realtime", 1, "*-system.json"), f => f.Contains("\"Model\":\"TelePresence Conductor\"") &&
                 f.Contains("\"VideoPortLimit\":40") && f.Contains("\"VideoPortNow\":3") && f.Contains("\"AudioOnlyPortNow\":1"));
         }
 
@@ -118,7 +118,7 @@ namespace Sellano.Tests.Devices
         {
             var collector = CollectorFactory.CreateCollectorsForSystem(System("ISDN")).Single();
             collector.Poll();
-            var docs = Uploaded("documents", 2);
+            var docs = _backend.Uploaded(_before, "documents", 2);
             Assert.Equal(2, docs.Length);
             Assert.Contains("ISDN GW 1:0-5", docs[0]);
             Assert.Contains("nextIndex=5;", docs[0]);
@@ -157,21 +157,6 @@ namespace Sellano.Tests.Devices
         private string[] Requests()
         {
             return File.ReadAllLines(_log).Where(l => l.Contains(" -> ") && l.StartsWith("20")).ToArray();
-        }
-
-        /// <summary>
-        /// What reached the back-end stand-in since this test started (a document's XML followed by
-        /// its body), once there are at least count of them or 30 seconds have passed.
-        /// </summary>
-        private string[] Uploaded(string subFolder, int count, string pattern = "*")
-        {
-            Func<string[]> files = () => _backend.Output(subFolder, subFolder == "documents" ? "*.body" : pattern).Except(_before).ToArray();
-            var until = DateTime.Now.AddSeconds(30);
-            while (files().Length < count && DateTime.Now < until)
-            {
-                Thread.Sleep(200);
-            }
-            return files().Select(f => (f.EndsWith(".body") ? File.ReadAllText(Path.ChangeExtension(f, ".xml")) : "") + File.ReadAllText(f)).ToArray();
         }
 
         public void Dispose()

@@ -42,7 +42,7 @@ namespace Sellano.Tests.Devices
             _backend = backend;
             _port = TestHttpServer.FreePort();
             _log = Path.Combine(backend.Root, "cucm-" + _port + ".log");
-            _device = BackendFixture.StartProgram(Path.Combine(BackendFixture.RepoRoot, "stubs", "DeviceServer", "bin", "Debug", "net48", "DeviceServer.exe"),
+            _device = BackendFixture.StartStandIn("DeviceServer",
                 string.Format("\"{0}\" {1}=\"{2}\"", _log, _port, Path.Combine(BackendFixture.RepoRoot, "stubs", "DeviceServer", "data", "cucm")));
             BackendFixture.WaitForPort(_port);
             _before = new HashSet<string>(backend.Output("documents").Concat(backend.Output("realtime")));

@@ -47,7 +47,7 @@ namespace Sellano.Tests
             }
 
             Port = TestHttpServer.FreePort();
-            _process = StartProgram(Path.Combine(RepoRoot, "stubs", "BackendServer", "bin", "Debug", "net48", "BackendServer.exe"),
+            _process = StartStandIn("BackendServer",
                 string.Format("{0} \"{1}\" \"{2}\"", Port, DataDir, OutputDir));
             WaitForPort(Port);
 
@@ -74,10 +74,12 @@ namespace Sellano.Tests
         }
 
         /// <summary>
-        /// Starts a .NET program of the repository (under Mono where the tests run on Mono).
+        /// Starts the stand-in stubs/&lt;name&gt; as built with the solution (under Mono where the
+        /// tests run on Mono).
         /// </summary>
-        public static Process StartProgram(string exe, string arguments)
+        public static Process StartStandIn(string name, string arguments)
         {
+            string exe = Path.Combine(RepoRoot, "stubs", name, "bin", "Debug", "net48", name + ".exe");
             bool mono = Type.GetType("Mono.Runtime") != null;
             var info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
             {
@@ -127,6 +129,25 @@ namespace Sellano.Tests
         {
             var dir = Path.Combine(OutputDir, subFolder);
             return Directory.Exists(dir) ? Directory.GetFiles(dir, pattern).OrderBy(f => f).ToArray() : new string[0];
+        }
+
+        /// <summary>
+        /// What reached the stand-in since before was taken: in "documents" each document's XML
+        /// followed by its body, in "realtime" the frames whose file name matches the pattern.
+        /// Waits up to 30 s until there are count of them, or until one matches.
+        /// </summary>
+        public string[] Uploaded(string[] before, string subFolder, int count, string pattern = "*", Func<string, bool> match = null)
+        {
+            Func<string[]> read = () => Output(subFolder, subFolder == "documents" ? "*.body" : pattern).Except(before)
+                .Select(f => (f.EndsWith(".body") ? File.ReadAllText(Path.ChangeExtension(f, ".xml")) : "") + File.ReadAllText(f)).ToArray();
+            var until = DateTime.Now.AddSeconds(30);
+            var files = read();
+            while ((files.Length < count || (match != null && !files.Any(match))) && DateTime.Now < until)
+            {
+                Thread.Sleep(200);
+                files = read();
+            }
+            return files;
         }
 
         /// <summary>

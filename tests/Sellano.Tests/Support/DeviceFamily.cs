@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Sellano.vAnalytics;
 using Sellano.vAnalytics.Collector;
 using Sellano.vAnalytics.RealTime.Presence;
@@ -74,7 +73,7 @@ namespace Sellano.Tests
 
         public void Start()
         {
-            _process = BackendFixture.StartProgram(Path.Combine(BackendFixture.RepoRoot, "stubs", "DeviceServer", "bin", "Debug", "net48", "DeviceServer.exe"),
+            _process = BackendFixture.StartStandIn("DeviceServer",
                 string.Format("\"{0}\" {1}=\"{2}\"", LogFile, Port, _data));
             BackendFixture.WaitForPort(Port);
         }
@@ -120,22 +119,11 @@ namespace Sellano.Tests
         }
 
         /// <summary>
-        /// What reached the back-end stand-in since this family started: in "documents" each
-        /// document's XML followed by its body, in "realtime" the frames whose file name matches
-        /// the pattern. Waits up to 30 s until there are count of them, or until one matches.
+        /// What reached the back-end stand-in since this family started (BackendFixture.Uploaded).
         /// </summary>
         public string[] Uploaded(string subFolder, int count, string pattern = "*", Func<string, bool> match = null)
         {
-            Func<string[]> read = () => _backend.Output(subFolder, subFolder == "documents" ? "*.body" : pattern).Except(_before)
-                .Select(f => (f.EndsWith(".body") ? File.ReadAllText(Path.ChangeExtension(f, ".xml")) : "") + File.ReadAllText(f)).ToArray();
-            var until = DateTime.Now.AddSeconds(30);
-            var files = read();
-            while ((files.Length < count || (match != null && !files.Any(match))) && DateTime.Now < until)
-            {
-                Thread.Sleep(200);
-                files = read();
-            }
-            return files;
+            return _backend.Uploaded(_before, subFolder, count, pattern, match);
         }
 
         public void Dispose()
