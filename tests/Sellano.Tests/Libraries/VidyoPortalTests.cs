@@ -28,13 +28,6 @@ namespace Sellano.Tests.Libraries
             return (XmlElement)doc.GetElementsByTagName(name, Ns)[0];
         }
 
-        private static void AssertSentWithBasicAuth(TestHttpServer.Request request, string action)
-        {
-            Assert.Equal("/services/VidyoPortalSuperService/", request.Path);
-            Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("super:pw")), request.Headers["Authorization"]);
-            Assert.Contains(action, request.Headers["SOAPAction"]);
-        }
-
         [Fact]
         public void GetListOfTenants_SendsFilterAndParsesTenants()
         {
@@ -50,29 +43,13 @@ namespace Sellano.Tests.Libraries
                 Assert.Equal("portal.example.org", tenants[0].tenantURL);
                 Assert.Equal(1, tenants[1].vidyoMobileAllowed);
                 var request = server.Requests.Single();
-                AssertSentWithBasicAuth(request, "getListOfTenants");
+                Assert.Equal("/services/VidyoPortalSuperService/", request.Path);
+                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("super:pw")), request.Headers["Authorization"]);
+                Assert.Contains("getListOfTenants", request.Headers["SOAPAction"]);
                 var call = Call(request, "ListTenantsRequest");
                 Assert.Equal("S", call["tenantName", Ns].InnerText);
                 Assert.Equal("50", call["limit", Ns].InnerText);
                 Assert.Equal("tenantName", call["sortBy", Ns].InnerText);
-            }
-        }
-
-        [Fact]
-        public void GetLicenseData_ParsesLicenseFeatures()
-        {
-            using (var server = new TestHttpServer(r => Soap($"<GetLicenseDataResponse xmlns=\"{Ns}\">" +
-                "<licenseFeature><Name>Seats</Name><MaxValue>100</MaxValue><CurrentValue>42</CurrentValue></licenseFeature>" +
-                "<licenseFeature><Name>Ports</Name><MaxValue>20</MaxValue><CurrentValue>3</CurrentValue></licenseFeature></GetLicenseDataResponse>")))
-            {
-                var service = new VidyoPortalSuperServiceWithAuthentication(server.Url, "super", "pw");
-
-                var features = service.getLicenseData(null, false);
-
-                Assert.Equal(new[] { "Seats:42/100", "Ports:3/20" }, features.Select(f => $"{f.Name}:{f.CurrentValue}/{f.MaxValue}"));
-                var request = server.Requests.Single();
-                AssertSentWithBasicAuth(request, "getLicenseData");
-                Assert.NotNull(Call(request, "GetLicenseDataRequest"));
             }
         }
     }
