@@ -401,20 +401,23 @@ namespace Sellano.vAnalytics
         }
 
         /// <summary>
-        /// Returns the stored body-less clone itself, scanning without the lock.
+        /// Returns the stored body-less clone itself, scanning under the lock.
         /// </summary>
         public Document GetLastDocument(long systemId, string docType)
         {
-            DataRowCollection rows = _dataTable.Rows;
-            int count = rows.Count;
-            // to find the latest content, we must iterate from back to front
-            for (int i = count - 1; i >= 0; i--)
+            lock (_dataTable)
             {
-                DataRow row = rows[i];
-                var doc = (Document) row[0];
-                if (doc.systemId == systemId && doc.docType == docType)
+                DataRowCollection rows = _dataTable.Rows;
+                int count = rows.Count;
+                // to find the latest content, we must iterate from back to front
+                for (int i = count - 1; i >= 0; i--)
                 {
-                    return doc;
+                    DataRow row = rows[i];
+                    var doc = (Document) row[0];
+                    if (doc.systemId == systemId && doc.docType == docType)
+                    {
+                        return doc;
+                    }
                 }
             }
 
