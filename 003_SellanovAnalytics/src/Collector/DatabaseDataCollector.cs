@@ -1432,7 +1432,7 @@ namespace Sellano.vAnalytics.Collector
         }
 
         // Gets DB settings by passed index
-        private DbConnectionSettings GetDbSettings(FetchTableSet dataSet)
+        protected DbConnectionSettings GetDbSettings(FetchTableSet dataSet)
         {
             string defaultPort = ConnInfo.ContainsKey(ConnInfoKeyPortNumber)
                                      ? ConnInfo[ConnInfoKeyPortNumber]

@@ -20,7 +20,7 @@ namespace Sellano.vAnalytics.Collector
         {
             // The port is optional and is null when the connection info has no port entry.
             string dbPort = ConnInfo.ContainsKey(ConnInfoKeyPortNumber) ? ConnInfo[ConnInfoKeyPortNumber] : null;
-            GenerateConnectionString(system.host, dbPort, defaultPrimaryDbName, system.username, system.password);
+            GenerateConnectionString(system.host, dbPort, GetDbSettings(null).DatabaseName, system.username, system.password);
         }
 
         protected sealed override void GenerateConnectionString(string dbHost, string dbPort, string dbName, string username, string password)

@@ -27,7 +27,7 @@ namespace Sellano.vAnalytics.Collector
             : base(system, defaultPrimaryDbName, defaultSecondaryDbNames, direction)
         {
             var port = ConnInfo.ContainsKey(ConnInfoKeyPortNumber) ? ConnInfo[ConnInfoKeyPortNumber] : null;
-            GenerateConnectionString(system.host, port, defaultPrimaryDbName, system.username, system.password);
+            GenerateConnectionString(system.host, port, GetDbSettings(null).DatabaseName, system.username, system.password);
         }
 
         protected sealed override void GenerateConnectionString(string dbHost, string dbPort, string dbName, string username, string password)

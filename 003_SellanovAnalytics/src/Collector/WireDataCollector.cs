@@ -10,7 +10,7 @@ namespace Sellano.vAnalytics.Collector
 
     /// <summary>
     /// voipmonitor becomes the primary database name in the connection string built by the MySQL
-    /// base constructor.
+    /// base constructor, unless connInfo sets DatabaseName.
     /// </summary>
     internal WireDataCollector(ViSystem system) : base(system, DefaultDbName)
     {

@@ -133,6 +133,12 @@ namespace Sellano.Tests.Database
                 Assert.Empty(calls.Item2.Descendants("LastEventTime"));
                 Assert.Equal(Utc("portal2", new DateTime(2024, 5, 1, 10, 0, 0)).ToString("o"), Values(calls.Item2, "ConferenceCall2", "JoinTime")[0]);
                 Assert.Equal("ConferenceCall2=" + Utc("portal2", new DateTime(2024, 5, 1, 11, 0, 0)).Ticks / 10000 + ";", calls.Item1);
+
+                // With a DatabaseName of its own the asserts run on that database, where Recordings exists.
+                MySqlUtil.ExecuteScalar(Connection("sellano_test"), "DROP TABLE IF EXISTS Recordings; CREATE TABLE Recordings (RecordingID INT); INSERT INTO Recordings VALUES (7)");
+                var ownDatabase = new ViSystem(system) { connInfo = system.connInfo + "DatabaseName=sellano_test;" };
+                Assert.True(CollectorFactory.CreateCollectorsForSystem(ownDatabase).Last().Poll());
+                Assert.Equal(new[] { "7" }, Values(Documents(family, 7, "Vidyo 1:VidyoCdrData:recordings").Single().Item2, "Recordings", "RecordingID"));
             }
         }
     }
