@@ -177,7 +177,15 @@ namespace Sellano.CodianRemoteManagement
                             type = "array";
                             {
                                 eltType = doc.CreateElement(type);
-                                ConstructXmlMemberList(ref doc, ref eltType, param.Array);
+                                XmlElement eltData = doc.CreateElement("data");
+                                eltType.AppendChild(eltData);
+                                XmlElement eltItems = doc.CreateElement("data");
+                                ConstructXmlMemberList(ref doc, ref eltItems, param.Array);
+                                while (eltItems.FirstChild != null)
+                                {
+                                    XmlNode eltItem = eltItems.RemoveChild(eltItems.FirstChild);
+                                    eltData.AppendChild(eltItem.LastChild);
+                                }
                                 eltValue.AppendChild(eltType);
                             }
 
