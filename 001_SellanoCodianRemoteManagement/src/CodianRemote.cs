@@ -244,7 +244,7 @@ namespace Sellano.CodianRemoteManagement
         {
             // Returns the raw body with no fault check. Public methods that call this overload
             // directly, such as ParticipantDiagnostics, hand a fault response back to their caller
-            // as an ordinary string. The enumeration methods detect faults in their own parsing.
+            // as an ordinary string. The enumeration methods check for faults themselves.
             string commandXml = request.SerializeToXml();
             Logger.Trace("Submitting Codian API request: {0}", request.MethodName);
             var results = _httpInterface.Post(_url, commandXml);
@@ -1514,6 +1514,7 @@ namespace Sellano.CodianRemoteManagement
                 try
                 {
                     response = GetResponse(request);
+                    CheckResponse(response);
                 }
                 catch (WebException ex)
                 {
@@ -1603,7 +1604,7 @@ namespace Sellano.CodianRemoteManagement
                     if (name.Equals("enumerateID"))
                     {
                         bConferencesRemaining = true;
-                        enumerateId = Convert.ToInt32(ValueAtSingleNode(nav, "value/string"));
+                        enumerateId = Convert.ToInt32(IsCtps ? ValueAtSingleNode(nav, "value/int") : ValueAtSingleNode(nav, "value/string"));
                     }
                     else if (name.Equals("conferences"))
                     {
@@ -1723,7 +1724,7 @@ namespace Sellano.CodianRemoteManagement
                 try
                 {
                     response = GetResponse(request);
-
+                    CheckResponse(response);
                 }
                 catch (WebException ex)
                 {
