@@ -98,6 +98,12 @@ namespace Sellano.vAnalytics.Collector
                     if (_running)
                     {
                         Logger.Error(e, "Listener error");
+                        var failed = _listener;
+                        _listener = null;
+                        if (failed != null)
+                        {
+                            failed.Close();
+                        }
                         Thread.Sleep(600000);
                     }
                 }
