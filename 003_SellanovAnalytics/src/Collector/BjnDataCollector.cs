@@ -216,9 +216,9 @@ namespace Sellano.vAnalytics.Collector
                     _userIds.AddRange(userUri);
                     var total = Convert.ToInt32(XPathUtil.GetString(xpathNavigator, "result/count"));
 
-                    // Paging stops as soon as the reported count is below the page size or is
-                    // zero. Otherwise the next page is requested.
-                    if (total < pageSize || total == 0)
+                    // Paging stops once the collected ids reach the reported count or a page
+                    // returns no users. Otherwise the next page is requested.
+                    if (_userIds.Count >= total || !userUri.Any())
                     {
                         break;
                     }
@@ -227,6 +227,7 @@ namespace Sellano.vAnalytics.Collector
                 else
                 {
                     Logger.Warn("Null or empty API response for fetching an user list. Response: {0}", apiResponse);
+                    break;
                 }
             }
             Logger.Debug("Total number of users found : {0}", _userIds.Count);
@@ -442,6 +443,7 @@ namespace Sellano.vAnalytics.Collector
                 Logger.Warn(
                     "Null or empty API response for meetings polled for an interval, from {0} to {1}. Response: {2}.",
                     startTime, endTime, apiResponse);
+                break;
             }
             Logger.Debug("Total number of meetings found : {0}, for the time interval from {1} to {2}.",
                 _meetingIds.Count, startTime, endTime);
