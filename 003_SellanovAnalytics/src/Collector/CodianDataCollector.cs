@@ -179,7 +179,7 @@ namespace Sellano.vAnalytics.Collector
 
                 // Each entry adds "&name=value", and the next line drops the leading '&'. The
                 // dictionary always has four entries, so Substring(1) has a character to skip.
-                string postData = otherData.Keys.Aggregate("", (current, name) => current + "&" + name + "=" + otherData[name]);
+                string postData = otherData.Keys.Aggregate("", (current, name) => current + "&" + WebUtility.UrlEncode(name) + "=" + WebUtility.UrlEncode(otherData[name]));
                 postData = postData.Substring(1);
                 var encoding = new System.Text.ASCIIEncoding();
                 var bytes = encoding.GetBytes(postData);
