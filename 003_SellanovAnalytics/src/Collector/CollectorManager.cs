@@ -698,16 +698,24 @@ namespace Sellano.vAnalytics.Collector
 				if (entry.NextRunTime < DateTime.Now)
 				{
 					CollectorEntry existing;
+					bool isRunning;
+					lock (_runningCollectors)
+					{
+						isRunning = _runningCollectors.TryGetValue(entry, out existing);
+					}
 					// A still-running entry is skipped. After more than 1.01 days (about 24 h 14
 					// min) it is dropped from the set, so a later tick can start it again.
-					if (_runningCollectors.Count > 0 && _runningCollectors.TryGetValue(entry, out existing))
+					if (isRunning)
 					{
 						if ((DateTime.Now - existing.LastRunTime).TotalDays > 1.01)
 						{
 							Logger.Error("Something is wrong because the collector is in running state for more than a day: {0}#{1}-{2} scheduled at {3}",
 								existing.System.name, existing.System.id,
 								existing.Collector.DocumentType, existing.NextRunTime.ToString("O"));
-							_runningCollectors.Remove(existing);
+							lock (_runningCollectors)
+							{
+								_runningCollectors.Remove(existing);
+							}
 						}
 						// Still running, so this entry is skipped for now
 					}
