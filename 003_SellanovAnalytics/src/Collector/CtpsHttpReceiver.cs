@@ -82,6 +82,10 @@ namespace Sellano.vAnalytics.Collector
                 }
                 catch (Exception ex)
                 {
+                    var listener = _listener;
+                    _listener = null;
+                    if (null != listener)
+                        listener.Close();
                     if (_running)
                     {
                         Logger.Error(ex, "Listener error");
