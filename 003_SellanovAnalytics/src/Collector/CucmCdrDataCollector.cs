@@ -34,6 +34,7 @@ namespace Sellano.vAnalytics.Collector
         protected string ExpectedFilename;
         protected bool UseEmbeddedFtp;
         protected string ExtFtpFilePath;
+        private volatile bool UploadFailed;
 
         protected CucmCdrDataCollector(ViSystem system) : base(system)
         {
@@ -196,20 +197,21 @@ namespace Sellano.vAnalytics.Collector
                 }
                 if (null == ExpectedFilename || !ExpectedFilename.Equals(filename))
                     return;
-                UploadAdrData(filename, Encoding.UTF8.GetString(stream.ToArray()));
+                if (!UploadAdrData(filename, Encoding.UTF8.GetString(stream.ToArray()))) UploadFailed = true;
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, "Exception occurred in CUCM upload event on file {0} from {1}", filename, endPoint);
+                if (null != ExpectedFilename && ExpectedFilename.Equals(filename)) UploadFailed = true;
             }
         }
 
-        protected void UploadAdrData(string filename, string data)
+        protected bool UploadAdrData(string filename, string data)
         {
             string name = string.Format("{0}:{1}", System.name, filename);
             // Null Metadata sends null metadata.
             string meta = Metadata != null ? StringDataUtil.ComposeData(Metadata) : null;
-            UploadDocument(name, meta, data, false);
+            return UploadDocument(name, meta, data, false);
         }
 
         protected void ReceiveIncomingFile(string filename)
@@ -221,9 +223,9 @@ namespace Sellano.vAnalytics.Collector
                 throw new Exception("Expected incoming file not found: " + filePath);
             }
             var data = File.ReadAllText(filePath);
-            UploadAdrData(filename, data);
+            if (!UploadAdrData(filename, data)) throw new Exception("Upload of received file failed: " + filePath);
             Logger.Debug("File received via external ftp server: {0}", filePath);
-            // The file is deleted only after a successful upload. If the upload throws, the file
+            // The file is deleted only after a successful upload. If the upload fails, the file
             // stays in place.
             fileInfo.Delete();
         }
@@ -231,8 +233,8 @@ namespace Sellano.vAnalytics.Collector
 
         /// <summary>
         /// Returns false when there is nothing to fetch. A copy is iterated so that names can be
-        /// removed. A name is removed only after its fetch, and for external FTP its upload,
-        /// succeeds, so an exception leaves it and the rest for the next poll.
+        /// removed. A name is removed only after its fetch and its upload succeed, so an exception
+        /// leaves it and the rest for the next poll.
         /// </summary>
         protected bool GetFiles()
         {
@@ -243,7 +245,9 @@ namespace Sellano.vAnalytics.Collector
                 // Set before the request so that the embedded server's upload event matches this
                 // file.
                 ExpectedFilename = filename;
+                UploadFailed = false;
                 CucmRemote.GuaranteedGetFile(FtpHost, FtpUser, FtpPass, FtpPath, filename, FtpSecure, true);
+                if (UploadFailed) throw new Exception("Upload of received file failed: " + filename);
                 if (!UseEmbeddedFtp) ReceiveIncomingFile(filename);
                 FileNames.Remove(filename);
             }
