@@ -256,10 +256,11 @@ namespace Sellano.vAnalytics.Collector
                 poll_success = false;
             }
 
-            AppUser appUser = GetAppUser(System.username, new String[] { "associatedGroups" });
+            AppUser appUser;
 
             try
             {
+                appUser = GetAppUser(System.username, new String[] { "associatedGroups" });
                 if (!appUser.IsValid())
                 {
                     appUser.SetRequiredPermissions();
@@ -1009,6 +1010,7 @@ namespace Sellano.vAnalytics.Collector
                 {
                     var dnsHost = Dns.GetHostEntry(host);
                     hostIpAdresses.Add(dnsHost.AddressList[0].ToString());
+                    continue;
                 }
                 catch
                 {
@@ -1080,7 +1082,12 @@ namespace Sellano.vAnalytics.Collector
                     if (_suggestiveRowFetch != 0)
                     {
                         Logger.Debug("Suggested row fetch of {0} records out of total rows: {1}", _suggestiveRowFetch, _totalRowFetch);
+                        bool retryPage = rowCount != _suggestiveRowFetch && xdoc.SelectSingleNode("Envelope/Body/Fault") != null;
                         rowCount = _suggestiveRowFetch;
+                        if (retryPage)
+                        {
+                            continue;
+                        }
                     }
 
                     var fetchedRows = FetchedRowCount(xdoc);
