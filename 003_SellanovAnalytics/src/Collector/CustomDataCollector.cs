@@ -92,17 +92,18 @@ namespace Sellano.vAnalytics.Collector
             foreach (var file in Directory.GetFiles(_upFolder))
             {
                 var fs = new FileStream(file, FileMode.Open);
+                bool uploaded;
                 try
                 {
-                    UploadDocument(Path.GetFileName(file), null, ZipUtil.Zip(fs));
+                    uploaded = UploadDocument(Path.GetFileName(file), null, ZipUtil.Zip(fs));
                 }
                 finally
                 {
                     if (fs != null) fs.Dispose();
                 }
-                // The file is deleted only when the upload returned normally. If the upload
-                // throws, the file stays in place and the exception leaves Poll.
-                File.Delete(file);
+                // The file is deleted only when the upload reported success. Otherwise it stays
+                // in place; an exception while zipping leaves Poll.
+                if (uploaded) File.Delete(file);
             }
         } 
         #endregion
