@@ -93,6 +93,7 @@ namespace Sellano.vAnalytics.Collector
                 case CollectorDirection.Forward:
                 case CollectorDirection.Backward:
                     _pollStartDate = GetTwoWayCollectionStartDate();
+                    _deltaPollId = GetForcePollStartIdFromConfig() ?? (collectorDirection == CollectorDirection.Backward ? long.MaxValue : 0);
                     var backwardPollLimitInDays = GetBackwardPollLimitInDays();
                     // The limit is counted back from the start date; with the default of 90 days
                     // it lies 90 days before it.
@@ -961,9 +962,9 @@ namespace Sellano.vAnalytics.Collector
                         {
                             startTime = DateTime.SpecifyKind(startTime, DateTimeKind.Utc);
                         }
-                        else if (startTime.Ticks > _pollStartDate.Ticks)
+                        else if (startTime.Ticks > DateTime.MinValue.Ticks)
                         {
-                            // Only do this conversion if it's a later date, because if it's the startDateTime, _pollStartDate the is already local
+                            // Only do this conversion if it's later than the minimum date, which has no zone to convert
                             startTime = TimeZoneInfo.ConvertTimeFromUtc(startTime, _dbTimeZone);
                         }
                     }
@@ -1105,9 +1106,9 @@ namespace Sellano.vAnalytics.Collector
                     {
                         startDateTime = DateTime.SpecifyKind(startDateTime, DateTimeKind.Utc);
                     }
-                    else if (startDateTime.Ticks > _pollStartDate.Ticks)
+                    else if (startDateTime.Ticks > DateTime.MinValue.Ticks)
                     {
-                        // Only do this conversion if it's a later date, because if it's the startDateTime, _pollStartDate the is already local
+                        // Only do this conversion if it's later than the minimum date, which has no zone to convert
                         startDateTime = TimeZoneInfo.ConvertTimeFromUtc(startDateTime, _dbTimeZone);
                     }
                     startId = Convert.ToInt64(metaData[1]);
@@ -1123,8 +1124,8 @@ namespace Sellano.vAnalytics.Collector
                                             ? RelationalOperator.Smaller
                                             : RelationalOperator.Greater;
                     // The date and id conditions are joined with OR, so a row qualifies if either
-                    // value is past its stored point. Rows are ordered by the id column, so the
-                    // last row supplies both new values.
+                    // value is past its stored point. Rows are ordered by the id column; the new
+                    // values are set from the fetched rows below.
                     var expressions = new DeltaCustom(new[] { new DeltaCustom.Expression(new Identifier(dateColumnName), operatorToUse, startDateTime),
                                                       new DeltaCustom.Expression(ConditionalOperator.Or),
                                                       new DeltaCustom.Expression(new Identifier(idColumnName), operatorToUse, startId) })
@@ -1137,11 +1138,22 @@ namespace Sellano.vAnalytics.Collector
                     {
                         try
                         {
-                            startDateTime = Convert.ToDateTime(deltaDataTable.Rows[addedRows - 1][dateColumnName]);
+                            // Forward keeps the latest date seen, so a row modified later than the
+                            // highest id is not fetched again; backward keeps the last row's date.
+                            startDateTime = CollectorDirection == CollectorDirection.Backward
+                                ? Convert.ToDateTime(deltaDataTable.Rows[addedRows - 1][dateColumnName])
+                                : deltaDataTable.Rows.Cast<DataRow>()
+                                    .Where(r => !Convert.IsDBNull(r[dateColumnName]))
+                                    .Select(r => Convert.ToDateTime(r[dateColumnName]))
+                                    .Concat(new[] { startDateTime })
+                                    .Max();
                             var startDateTimeUtc = dbIsUtc ? DateTime.SpecifyKind(startDateTime, DateTimeKind.Utc) : TimeZoneInfo.ConvertTimeToUtc(startDateTime, _dbTimeZone);
                             metaData[0] = (startDateTimeUtc.Ticks/TicksPerMillisecond).ToString();
 
-                            startId = Convert.ToInt64(deltaDataTable.Rows[addedRows - 1][idColumnName]);
+                            var lastId = Convert.ToInt64(deltaDataTable.Rows[addedRows - 1][idColumnName]);
+                            // Forward never moves the id back, as a batch of modified rows alone
+                            // can end on a low id.
+                            startId = CollectorDirection == CollectorDirection.Backward ? lastId : Math.Max(startId, lastId);
                             metaData[1] = startId.ToString();
                         }
                         catch (Exception exc)
@@ -1208,9 +1220,9 @@ namespace Sellano.vAnalytics.Collector
                         {
                             startDateTime = DateTime.SpecifyKind(startDateTime, DateTimeKind.Utc);
                         }
-                        else if (startDateTime.Ticks > _pollStartDate.Ticks)
+                        else if (startDateTime.Ticks > DateTime.MinValue.Ticks)
                         {
-                            // Only do this conversion if it's a later date, because if it's the startDateTime, _pollStartDate the is already local
+                            // Only do this conversion if it's later than the minimum date, which has no zone to convert
                             startDateTime = TimeZoneInfo.ConvertTimeFromUtc(startDateTime, _dbTimeZone);
                         }
                     }
