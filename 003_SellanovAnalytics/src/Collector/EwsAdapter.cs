@@ -577,7 +577,7 @@ namespace Sellano.vAnalytics.Collector
         {
           Logger.Trace("Found cyrillic character in a room name : {0}", name);
           name = string.Format(new CultureInfo("ru-RU"), "{0:C}", name);
-          var utf8Cyr = Encoding.GetEncoding(1251).GetString(Encoding.GetEncoding("Windows-1252").GetBytes(name));
+          var utf8Cyr = Encoding.GetEncoding("Windows-1252").GetString(Encoding.GetEncoding(1251).GetBytes(name));
           newName = StringUtil.UTF8ToLatin(utf8Cyr, "Windows-1252");
         }
         else
