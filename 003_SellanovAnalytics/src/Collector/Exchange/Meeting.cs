@@ -173,6 +173,7 @@ namespace Sellano.vAnalytics.Collector.Exchange
             catch (Exception exc)
             {
                 Logger.Error(exc, "Cannot compare participants");
+                return false;
             }
             return true;
         }
