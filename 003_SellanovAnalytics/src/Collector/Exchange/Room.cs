@@ -55,18 +55,25 @@ namespace Sellano.vAnalytics.Collector.Exchange
                 if (EndpointsList.Count != room2.EndpointsList.Count) 
                     return false;
                 List<Endpoint> p1 = EndpointsList, p2 = room2.EndpointsList;
-                p1.Sort();
-                p2.Sort();
+                p1.Sort(CompareEndpoints);
+                p2.Sort(CompareEndpoints);
                 // compare the arrays:
                 for (var i = 0; i < p1.Count; i++)
-                    if (!p1[i].Equals(p2[i]))
+                    if (p1[i].Name != p2[i].Name || p1[i].HostAddress != p2[i].HostAddress)
                         return false;
             }
             catch (Exception exc)
             {
                 Logger.Error(exc, "Cannot compare endpoints");
+                return false;
             }
             return true;
+        }
+
+        private static int CompareEndpoints(Endpoint a, Endpoint b)
+        {
+            var byName = string.CompareOrdinal(a.Name, b.Name);
+            return byName != 0 ? byName : string.CompareOrdinal(a.HostAddress, b.HostAddress);
         }
 
         /// <summary>
