@@ -28,7 +28,7 @@ namespace Sellano.vAnalytics.Collector.Exchange
                 sys.host = sys.host.Trim().ToLower();
                 // The host is used only when it is set, contains no space and is not "auto".
                 // Otherwise the URL comes from config alone.
-                if (!(sys.host.Contains(" ") || (sys.host == "auto")))
+                if (!(sys.host.Length == 0 || sys.host.Contains(" ") || (sys.host == "auto")))
                 {
                     hostNeedsProcessing = false;
                 }
@@ -47,7 +47,7 @@ namespace Sellano.vAnalytics.Collector.Exchange
             // fall back to the URL built from the host.
             if (_configMap.ContainsKey("van.exchg.ewsUrl"))
             {
-                url = GetConfig("van.exchg.ewsUrl", urlBasedOnSys);
+                url = GetConfig("van.exchg.ewsUrl", url);
                 if (url != null)
                     Logger.Info("EWS url: {0}", url);
             }
@@ -58,7 +58,7 @@ namespace Sellano.vAnalytics.Collector.Exchange
             // default is "Exchange2013".
             if (_configMap.ContainsKey("van.exchg.version"))
             {
-                version = GetConfig("van.exchg.version", "Exchange2013");
+                version = GetConfig("van.exchg.version", version);
                 if (version != null)
                     Logger.Info("Exchange version: {0}", version);
             }
