@@ -306,7 +306,10 @@ namespace Sellano.vAnalytics.Collector
             // threshold is 8.0 and the ninth failure throws.
             _errorThreshold = _resourceCount * _adapter.FailurePercentThreshold / 100.0;
             //Instantiate a semaphore that holds the desired number of threads
-            _semaphore = new Semaphore(_semaphoreMaxWidth, _semaphoreMaxWidth);
+            lock (_pollingResources)
+            {
+                _semaphore = new Semaphore(_semaphoreMaxWidth, _semaphoreMaxWidth);
+            }
 
             //Record the start time of the current polling request, so releases from stale requests are ignored
             _currentStartTimeParam = start;
@@ -331,7 +334,7 @@ namespace Sellano.vAnalytics.Collector
             {
                 // Every work item gets its own start and end. The result list is shared and is
                 // locked in QueryAndMergeSingle.
-                ThreadPool.QueueUserWorkItem(QueryAndMergeCritical, new object[] { id, start, end, set });
+                ThreadPool.QueueUserWorkItem(QueryAndMergeCritical, new object[] { id, start, end, set, _semaphore });
             }
 
             //Continue until all queued work is complete
@@ -456,22 +459,26 @@ namespace Sellano.vAnalytics.Collector
             var start = (DateTime)param[1];
             var end = (DateTime)param[2];
             var set = (List<Meeting>)param[3];
+            var semaphore = (Semaphore)param[4];
+            var source = new CancellationTokenSource();
 
             try
             {
                 //Wait for the semaphore to allow this task to proceed
-                _semaphore.WaitOne();
+                semaphore.WaitOne();
 
                 Logger.Debug("Beginning concurrent query of resource {0} for events between interval {1} ~ {2}...", id, start, end);
 
                 //Register this resource as polled
-                var source = new CancellationTokenSource();
                 //Critical section 6: add this resource to the polling list so its cancellation token can be cancelled in future polls (when expired)
                 lock (_pollingResources)
                 {
                     // Ids in one window must be distinct, because Dictionary.Add throws on a
                     // repeated key.
-                    _pollingResources.Add(id, new PollingResource() { StartTime = DateTime.UtcNow, Source = source });
+                    if (semaphore == _semaphore)
+                    {
+                        _pollingResources.Add(id, new PollingResource() { StartTime = DateTime.UtcNow, Source = source });
+                    }
                 }
 
                 QueryAndMergeSingle(id, start, end, set, source.Token);
@@ -483,7 +490,24 @@ namespace Sellano.vAnalytics.Collector
                 Logger.Debug("Ending concurrent query of resource {0} for events between interval {1} ~ {2}", id, start, end);
 
                 //Release the unpolled and polling resources
-                ReleaseResource(id, start);
+                lock (_pollingResources)
+                {
+                    if (semaphore == _semaphore)
+                    {
+                        ReleaseResource(id, start);
+                    }
+                    else if (!source.IsCancellationRequested) // an expired query's slot was freed by the main loop
+                    {
+                        try
+                        {
+                            semaphore.Release();
+                        }
+                        catch (SemaphoreFullException e)
+                        {
+                            Logger.Error(e, "Attempted to release a full semaphore");
+                        }
+                    }
+                }
 
                 //Restore the logging context on this thread
                 ServerLoggingTarget.CurrentContext = loggingContext;
