@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Text;
 using System.Xml.XPath;
 using Sellano.Common;
@@ -128,9 +129,10 @@ namespace Sellano.vAnalytics.Collector {
                 catch (RmxException) {
                     Login();
                 }
-                // The payload is formatted a second time here, so it must contain no braces other
-                // than {0}. Values substituted earlier are formatted again as well.
-                return SubmitXml(string.Format(xml, _commonParam));
+                // The first {0} in the payload is replaced with the common parameters. Other
+                // braces and values substituted earlier are left as they are.
+                int at = xml.IndexOf("{0}", StringComparison.Ordinal);
+                return SubmitXml(xml.Substring(0, at) + _commonParam + xml.Substring(at + 3));
             }
         }
 
@@ -175,7 +177,7 @@ namespace Sellano.vAnalytics.Collector {
 </TRANS_RES_1>";
             // "{0}" is passed as its own argument so the placeholder survives this format and
             // SubmitApiCall can fill in the common parameters.
-            string request = string.Format(ackRequest, "{0}", name, extension, confProfileId);
+            string request = string.Format(ackRequest, "{0}", SecurityElement.Escape(name), extension, confProfileId);
             var response = SubmitApiCall(request);
             var resultXml = CheckResponse(response, "0");
             vmrId = resultXml.GetString("//RESERVATION/ID");
@@ -210,7 +212,7 @@ namespace Sellano.vAnalytics.Collector {
 </ACTION>
 </TRANS_CONF_2>";
             // A null message formats as empty element text.
-            string request = string.Format(ackRequest, "{0}", vmrId, XsdBooleanString(msgOn), message);
+            string request = string.Format(ackRequest, "{0}", vmrId, XsdBooleanString(msgOn), SecurityElement.Escape(message));
             var response = SubmitApiCall(request);
             CheckResponse(response, "0,1");
         }
@@ -232,7 +234,7 @@ namespace Sellano.vAnalytics.Collector {
     </PARTY>
   </ADD_PARTY>
 </ACTION></TRANS_CONF_1>";
-            string request = string.Format(ackRequest, "{0}", vmrId, name, address);
+            string request = string.Format(ackRequest, "{0}", vmrId, SecurityElement.Escape(name), SecurityElement.Escape(address));
             var response = SubmitApiCall(request);
             var doc = CheckResponse(response, "0,1");
             partId = doc.GetString("//ADD_PARTY/ID");
@@ -336,7 +338,7 @@ namespace Sellano.vAnalytics.Collector {
   </SET_MESSAGE_OVERLAY>
 </ACTION>
 </TRANS_CONF_2>";
-            string request = string.Format(ackRequest, "{0}", vmrId, partId, message);
+            string request = string.Format(ackRequest, "{0}", vmrId, partId, SecurityElement.Escape(message));
             var response = SubmitApiCall(request);
             CheckResponse(response, "0,1");
         }
