@@ -131,6 +131,8 @@ namespace Sellano.vAnalytics.Collector
 		private void StartListener()
 		{
 			string port = ServiceWrapper.Instance.GetConfigValue("van.http.listener.port", "22280");
+			if (_listener != null)
+				_listener.Close();
 			_listener = new HttpListener();
 			// Accepts any host name under /adr/skype/. The port comes from van.http.listener.port
 			// and defaults to 22280.
