@@ -217,11 +217,11 @@ namespace Sellano.vAnalytics.Collector
                 {
                     // parse the text content of a relative-time node
                     var dateStr = XPathUtil.GetString(relTimes.Current, relTimeDatumPath);
-                    // If the relative path yields nothing, it is retried as a "//" path built from
-                    // the same name.
+                    // If the relative path yields nothing, it is retried as a ".//" path built from
+                    // the same name, searching only within the current entry.
                     if (String.IsNullOrEmpty(dateStr) && relTimeDatumPath != null)
                     {
-                        var p = String.Format("//{0}", relTimeDatumPath.TrimStart(new char[] { '/' }));
+                        var p = String.Format(".//{0}", relTimeDatumPath.TrimStart(new char[] { '/' }));
                         dateStr = XPathUtil.GetString(relTimes.Current, p);
                     }
                     var utcTime = UtcTimeFromString(dateStr, utcOffset);
