@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ikvm.extensions;
 using System.Xml.Serialization;
 using Sellano.Common;
@@ -56,7 +57,7 @@ namespace Sellano.vAnalytics.Collector
               <inclAudioOnly>TRUE</inclAudioOnly>
             </bodyContent>";
 
-        public const string LstRecordAccessHistory = @"<bodyContent xsi:type='java:com.webex.service.binding.history.LstrecordaccessHistory\'>
+        public const string LstRecordAccessHistory = @"<bodyContent xsi:type='java:com.webex.service.binding.history.LstrecordaccessHistory'>
                 <creationTimeScope><creationTimeStart>{0}</creationTimeStart><creationTimeEnd>{1}</creationTimeEnd></creationTimeScope>
                 <listControl><startFrom>{2}</startFrom><maximumNum>{3}</maximumNum></listControl>
                 <order><orderBy>RECORDID</orderBy><orderAD>ASC</orderAD></order>
@@ -159,10 +160,10 @@ namespace Sellano.vAnalytics.Collector
 
         /// <summary>
         /// Static fields are evaluated once when the class is first used, so the end of this range
-        /// stays at that moment for the life of the process. ToString without a culture uses the
-        /// current one, so the separators follow it.
+        /// stays at that moment for the life of the process. ToString uses the invariant culture,
+        /// so the separators are slashes whatever the current culture.
         /// </summary>
-        public static string[] RegistrationTimeRange = { (new DateTime(1973, 1, 1)).ToString("MM/dd/yyyy HH:mm:ss"), DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss") };
+        public static string[] RegistrationTimeRange = { (new DateTime(1973, 1, 1)).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture), DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) };
         public static string[] StartTimeRange = { "11/15/2015 11:00:00 PM", "11/16/2015 11:00:00 PM" };
 
         /// <summary>
