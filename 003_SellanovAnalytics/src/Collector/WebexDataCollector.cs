@@ -330,6 +330,13 @@ namespace Sellano.vAnalytics.Collector
                     return null;
                 }
 
+                // A "no record found" reply to the user listing ends the listing.
+                if (responseDoc == null)
+                {
+                    done = true;
+                    return null;
+                }
+
                 var matchingRecords =
                     responseDoc.CreateNavigator().SelectSingleNode("/message/body/bodyContent/matchingRecords");
                 var returned = Convert.ToInt32(XPathUtil.GetString(matchingRecords, "returned"));
@@ -486,6 +493,7 @@ namespace Sellano.vAnalytics.Collector
             var writer = new ZipDocumentWriter("MeetingUsage");
             var response = PollInPages(writer, resp, 1000, 1000, out done);
 
+            if (response != null)
             foreach (var node in response.ChildNodes)
             {
                 XmlStringUtil.CleanupXml(node.ToString());
@@ -536,7 +544,7 @@ namespace Sellano.vAnalytics.Collector
             Console.WriteLine("Query for meetings between: " + beginTime + " and " + endTime);
             var writer = new ZipDocumentWriter("EventSession");
             var response = PollInPages(writer, command, 1000, 1000, out done);
-            return response.ToString();
+            return response == null ? "" : response.OuterXml;
         }
 
         public string ListEventAttendeeHistory()
@@ -700,7 +708,7 @@ namespace Sellano.vAnalytics.Collector
 
             var response = PollInPages(writer, resp, 1000, 100, out done);
             if (endTime <= DateTime.Now)
-                foreach (var node in response.ChildNodes)
+                if (response != null)
                 {
                     ListMeetingUsageHistoryByInterval(endTime, endTime.AddDays(90));
                 }
@@ -714,7 +722,7 @@ namespace Sellano.vAnalytics.Collector
 
             var range = 1000;
 
-            var command = string.Format("<bodyContent xsi:type=\"java:com.webex.service.binding.meeting.LstsummaryMeeting\"> <listControl><startFrom>{0}</startFrom><maximumNum>{1}</maximumNum><listMethod>OR</listMethod></listControl><order><orderBy>HOSTWEBEXID</orderBy><orderAD>ASC</orderAD><orderBy>CONFNAME</orderBy><orderAD>ASC</orderAD><orderBy>STARTTIME</orderBy><orderAD>ASC</orderAD></order></bodyContent>",
+            var command = string.Format("<bodyContent xsi:type=\"java:com.webex.service.binding.meeting.LstsummaryMeeting\"> <listControl><startFrom>{2}</startFrom><maximumNum>{3}</maximumNum><listMethod>OR</listMethod></listControl><order><orderBy>HOSTWEBEXID</orderBy><orderAD>ASC</orderAD><orderBy>CONFNAME</orderBy><orderAD>ASC</orderAD><orderBy>STARTTIME</orderBy><orderAD>ASC</orderAD></order></bodyContent>",
                 exportAllData, range, "{0}", "{1}");
 
             var writer = new ZipDocumentWriter("SummaryMeetings");
