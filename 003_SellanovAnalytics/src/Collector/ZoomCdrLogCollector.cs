@@ -193,6 +193,8 @@ namespace Sellano.vAnalytics.Collector
             // Only end times after filterFrom count, so look-back items never move the cursor
             // backward, and a batch without such items leaves it at filterFrom. The cursor is set
             // before the upload because it travels inside that document.
+            string previousCursor;
+            _metadata.TryGetValue(docTypeName, out previousCursor);
             _metadata[docTypeName] = MetadataValueFromDateTime(maxReportedEndtime);
 
             // Create a document, passing payload
@@ -203,6 +205,14 @@ namespace Sellano.vAnalytics.Collector
             if (!result)
             {
               Logger.Warn("Something went wrong during uploading of Zoom meetings. Aborting upload.");
+              if (previousCursor == null)
+              {
+                _metadata.Remove(docTypeName);
+              }
+              else
+              {
+                _metadata[docTypeName] = previousCursor;
+              }
               return false;
             }
 
@@ -296,6 +306,8 @@ namespace Sellano.vAnalytics.Collector
               .Where(m => m.EndTime > filterFrom)
               .Max(m => m.EndTime) ?? filterFrom;
 
+            string previousCursor;
+            _metadata.TryGetValue(docTypeName, out previousCursor);
             _metadata[docTypeName] = MetadataValueFromDateTime(maxReportedEndtime);
 
             // Create a document, passing payload
@@ -306,6 +318,14 @@ namespace Sellano.vAnalytics.Collector
             if (!result)
             {
               Logger.Warn("Something went wrong during uploading of Zoom webinars. Aborting upload.");
+              if (previousCursor == null)
+              {
+                _metadata.Remove(docTypeName);
+              }
+              else
+              {
+                _metadata[docTypeName] = previousCursor;
+              }
               return false;
             }
 
@@ -360,15 +380,15 @@ namespace Sellano.vAnalytics.Collector
         // Poll the response
         var response = _zoomAdapter.GetCrcPortUsage(from, till);
 
-        // The cursor moves to the day after the latest dated entry and never backward. Undated
-        // entries are ignored; with no dated entry it stays at from, which may be
-        // DateTime.MinValue.
+        // The cursor moves to the day after the latest dated entry whose day has ended, and never
+        // backward. Undated entries are ignored; with no dated entry it stays at from, which may
+        // be DateTime.MinValue.
         foreach (var u in response.CrcPortsUsage)
         {
           if (u.Date.HasValue)
           {
             var nextFrom = u.Date.Value.AddDays(1);
-            if (nextFrom > from)
+            if (nextFrom > from && nextFrom <= till)
             {
               from = nextFrom;
             }
