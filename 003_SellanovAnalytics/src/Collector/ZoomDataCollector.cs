@@ -221,10 +221,10 @@ namespace Sellano.vAnalytics.Collector
                         {
                             if(usage.Date.HasValue)
                             {
-                                // Moves the start to the day after the latest reported usage date,
-                                // so the next query begins after that day.
+                                // Moves the start to the day after the latest reported usage date
+                                // that has already ended, so the next query begins after that day.
                                 var dateX = usage.Date.Value.AddDays(1);
-                                if(dateX > fromDate)
+                                if(dateX > fromDate && dateX <= now)
                                 {
                                     fromDate = dateX;
                                 }
