@@ -12,6 +12,7 @@ namespace Sellano.vAnalytics.Config
     {
         private List<CancellationTokenPerTask> _registeredCancellationTokens;
         private CancellationTokenPerTask _activeCancellationToken;
+        private readonly object _syncRoot = new object();
 
         public CancellationManager()
         {
@@ -20,13 +21,16 @@ namespace Sellano.vAnalytics.Config
 
         public void PreserveCancellationTokenForCurrentThread(CancellationTokenSource cancellationTokenSource)
         {
-            _activeCancellationToken = new CancellationTokenPerTask
+            lock (_syncRoot)
             {
-                TaskId = System.Threading.Tasks.Task.CurrentId,
-                CancellationTokenSource = cancellationTokenSource
-            };
+                _activeCancellationToken = new CancellationTokenPerTask
+                {
+                    TaskId = System.Threading.Tasks.Task.CurrentId,
+                    CancellationTokenSource = cancellationTokenSource
+                };
 
-            _registeredCancellationTokens.Add(_activeCancellationToken);
+                _registeredCancellationTokens.Add(_activeCancellationToken);
+            }
         }
 
         public CancellationToken GetCancellationTokenForCurrentThread()
@@ -36,17 +40,20 @@ namespace Sellano.vAnalytics.Config
             CancellationToken cancellationToken = new CancellationToken(true);
             // Preserve must have run first, or the active entry is null. CurrentId is null outside
             // a task, so such callers match entries also registered outside a task.
-            if (System.Threading.Tasks.Task.CurrentId == _activeCancellationToken.TaskId)
-                cancellationToken = _activeCancellationToken.CancellationTokenSource.Token;
-            else
+            lock (_syncRoot)
             {
-                // If one task registered twice, the earliest entry wins here.
-                var token =
-                    _registeredCancellationTokens.FirstOrDefault(
-                        x => x.TaskId == System.Threading.Tasks.Task.CurrentId);
+                if (System.Threading.Tasks.Task.CurrentId == _activeCancellationToken.TaskId)
+                    cancellationToken = _activeCancellationToken.CancellationTokenSource.Token;
+                else
+                {
+                    // If one task registered twice, the earliest entry wins here.
+                    var token =
+                        _registeredCancellationTokens.FirstOrDefault(
+                            x => x.TaskId == System.Threading.Tasks.Task.CurrentId);
 
-                if (token != null)
-                    cancellationToken = token.CancellationTokenSource.Token;
+                    if (token != null)
+                        cancellationToken = token.CancellationTokenSource.Token;
+                }
             }
 
             return cancellationToken;
