@@ -604,7 +604,7 @@ namespace Sellano.vAnalytics.Config
                     dictionary["van.exchg.ewsUrl"] = ExchangeWebServiceUrl;
                 }
             }
-            else if (dictionary.ContainsKey("cdrForwardUrl"))
+            else if (dictionary.ContainsKey("cdrForwardUrl") && (!IsSystemAcano(_componentType) || String.IsNullOrWhiteSpace(CDRForwardUrl)))
             {
                 dictionary.Remove("cdrForwardUrl");
             }
@@ -835,7 +835,7 @@ namespace Sellano.vAnalytics.Config
                         dbInfo.Password = cipher.Decrypt(encryptedPassword);
                     }
 
-                    AdditionalDatabaseConnectionInfo.Add(i, dbInfo);
+                    AdditionalDatabaseConnectionInfo[i] = dbInfo;
                 }
             }
 
