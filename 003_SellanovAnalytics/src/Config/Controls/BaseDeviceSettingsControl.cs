@@ -118,9 +118,9 @@ namespace Sellano.vAnalytics.Config.Controls
 		}
 
 		public void ShowStage(int stageNumber) {
-			// Stage numbers at or past StagesCount are ignored, so ShowNextStage on the last stage
-			// does nothing.
-			if (stageNumber < _stages.Count) {
+			// Stage numbers below 0 or at or past StagesCount are ignored, so ShowPreviousStage on
+			// the first stage and ShowNextStage on the last stage do nothing.
+			if (stageNumber >= 0 && stageNumber < _stages.Count) {
 				// Every stage is hidden before the target is shown. The target is then recorded,
 				// and the validation of all stages is cleared, not just this one.
 				HideAllControls(_stages, () => {
