@@ -329,8 +329,8 @@ namespace Sellano.vAnalytics.Config
 
                 // Switch off the success validation flag
                 this._activeControl.HideValidationFlag();
-                // The entry starts as true, and only a failed component-level check sets it to
-                // false.
+                // The entry starts as true, and a failed field or component-level check sets it
+                // to false.
                 this._validationDictionary[_activeControl.Id] = true;
 
                 Logger.Debug("Validating each control on {0} form...", _activeControl.Id);
@@ -338,6 +338,7 @@ namespace Sellano.vAnalytics.Config
                 // Validate each of the controls of the active stage separately
                 if (ControlValidation.HasValidationErrors(_activeControl.ActiveStage.Controls))
                 {
+                    this._validationDictionary[_activeControl.Id] = false;
                     this.HideValidationInProgressUI(true);
                     Logger.Debug("- FAILED. Stopping the validation...");
                     return;
