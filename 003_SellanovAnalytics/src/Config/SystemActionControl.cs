@@ -35,8 +35,8 @@ namespace Sellano.vAnalytics.Config
         private ViSystem _system;
 
         /// <summary>
-        /// Only set when a DatabaseAndHttp system is loaded. Otherwise it keeps the value from an
-        /// earlier load.
+        /// Only set when a DatabaseAndHttp system is loaded. Every load clears them first, so no
+        /// value from an earlier load is kept.
         /// </summary>
         private string _ApiUserName;
         private string _ApiPassword;
@@ -148,6 +148,8 @@ namespace Sellano.vAnalytics.Config
                 var dicConnection = StringDataUtil.DecomposeData(system.connInfo);
 
                 this._system = system;
+                this._ApiUserName = null;
+                this._ApiPassword = null;
                 this.textBoxSystemName.Text = system.name;
                 // Must follow the item list refill above: on a DropDownList, setting Text selects
                 // the matching item, which raises SelectedIndexChanged, and that handler sets
@@ -407,7 +409,7 @@ namespace Sellano.vAnalytics.Config
                         dicConnection["PortNumber"] = this.textBoxSystemPortNumber.Text;
                         dicConnection["DatabaseName"] = this.textBoxSystemDbName.Text;
 
-                        dicConnection["ApiUsername"] = _ApiUserName;
+                        dicConnection["ApiUsername"] = _ApiUserName ?? this._system.username;
                         break;
                     }
             }
