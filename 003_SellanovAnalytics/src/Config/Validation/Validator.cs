@@ -46,7 +46,7 @@ namespace Sellano.vAnalytics.Config.Validation
         }
 
         /// <summary>
-        /// Reports only whether the IPv4 TCP connect attempt finished within timeout; no protocol
+        /// Reports only whether the IPv4 TCP connect attempt succeeded within timeout; no protocol
         /// exchange follows.
         /// </summary>
         public static bool IsMsSqlServer(string host, int port, int timeout = DefaultTimeout)
@@ -60,7 +60,7 @@ namespace Sellano.vAnalytics.Config.Validation
                     ProtocolType.Tcp))
                 {
                     IAsyncResult asyncResult = socket.BeginConnect(host, port, null, null);
-                    isConnected = asyncResult.AsyncWaitHandle.WaitOne(timeout, true);
+                    isConnected = asyncResult.AsyncWaitHandle.WaitOne(timeout, true) && socket.Connected;
                 }
 
                 return isConnected;
