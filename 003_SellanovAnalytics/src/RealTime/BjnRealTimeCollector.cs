@@ -177,6 +177,13 @@ namespace Sellano.vAnalytics.RealTime
 			{
 				PollRealtimeData();
 			}
+			else
+			{
+				lock (_vmrs)
+				{
+					_updatedVmrs.Clear();
+				}
+			}
 			
 			return PollSummaryStatusData();
 		}
