@@ -125,7 +125,7 @@ namespace Sellano.vAnalytics.RealTime
             try
             {
                 if (PeakPacketLossTime != other.PeakPacketLossTime) return false;
-                if ((PacketLossRate != other.PacketLossRate) && (Math.Abs(PacketLossRate.Value - other.PacketLossRate.Value) > packetLossThreshold && !(PacketLossRate == 0 ^ other.PacketLossRate == 0)))
+                if ((PacketLossRate != other.PacketLossRate) && (Math.Abs(PacketLossRate.Value - other.PacketLossRate.Value) > packetLossThreshold))
                     return false;
                 if ((Jitter != other.Jitter) && (Math.Abs(Jitter.Value - other.Jitter.Value) > jitterThreshold)) return false;
                 if ((Latency != other.Latency) && (Math.Abs(Latency.Value - other.Latency.Value) > latencyThreshold)) return false;
