@@ -203,7 +203,10 @@ namespace Sellano.vAnalytics.RealTime
         public override void Dispose()
         {
             CtpsHttpReceiver.Instance.Unsubscribe( System.id + "" );
-            _participants.StopRefreshing();
+            if ( _participants != null )
+            {
+                _participants.StopRefreshing();
+            }
             base.Dispose();
         }
 
@@ -851,8 +854,8 @@ namespace Sellano.vAnalytics.RealTime
             foreach ( var vmr in _allVmrs.Values.ToList() )
             {
                 // A conference missing from this poll's listing is dropped from _allVmrs, and its
-                // participants stop being refreshed. Its id is pruned from _activeVmrIds in the
-                // next loop, which reports the drop.
+                // participants leave _activeParticipants and stop being refreshed. Its id is pruned
+                // from _activeVmrIds in the next loop, which reports the drop.
                 if ( !currentVmrIds.Contains( vmr.Id ) )
                 {
                     Logger.Debug( "VMR \"{0}\" remove detected from TPS system {1} #{2}", vmr.Name, System.name, System.id );
@@ -860,7 +863,11 @@ namespace Sellano.vAnalytics.RealTime
                     foreach ( var part in vmr.Participants.ToList() )
                     {
                         Logger.Debug( "Participant \"{0}\" remove detected from ended VMR \"{1}\", TPS system {2} #{3}", part.Name, vmr.Name, System.name, System.id );
-                        _participants.Remove( part.Id );
+                        lock ( _activeParticipants )
+                        {
+                            _activeParticipants.Remove( part.Id );
+                            _participants.Remove( part.Id );
+                        }
                     }
 
                     _allVmrs.Remove( vmr.Id );
