@@ -41,6 +41,11 @@ namespace Sellano.vAnalytics.RealTime
 
         private readonly ViSystem _system;
 
+        /// <summary>
+        /// Set when the adapter is disposed so the refresh task ends
+        /// </summary>
+        private volatile bool _disposed;
+
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
         public delegate void DeviceStatusHandler(Device device);
@@ -234,9 +239,9 @@ namespace Sellano.vAnalytics.RealTime
                 {
                     //Refresh terminals on initial load
                     Monitor.Wait(_terminals, TimeSpan.FromMinutes(5));
-                    // The loop has no exit. Errors are logged and the next pass is retried after
-                    // the wait.
-                    while (true)
+                    // The loop ends once the adapter is disposed. Errors are logged and the next
+                    // pass is retried after the wait.
+                    while (!_disposed)
                     {
                         try
                         {
@@ -372,6 +377,10 @@ namespace Sellano.vAnalytics.RealTime
 
         public void Dispose()
         {
+            _disposed = true;
+            EndpointPresenceManager.Instance.OnEndpointsConfigChange -= OnEndpointsConfigChange;
+            // Wake the refresh task without blocking if a refresh is in progress.
+            Task.Factory.StartNew(OnEndpointsConfigChange);
             if (_provider != null)
                 _provider.shutdown();
         }
