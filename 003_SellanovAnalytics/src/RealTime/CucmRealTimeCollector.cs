@@ -114,8 +114,19 @@ namespace Sellano.vAnalytics.RealTime
 
         private void ProcessActiveCalls()
         {
+            string[] departedDevices;
+            int queuedCalls;
+            lock (_devicesInCall)
+            {
+                departedDevices = _devicesNoLongerInCall.ToArray();
+                queuedCalls = _newCalls.Count;
+            }
             var droppedCalls = QueryActiveCalls();
-            var activeCallsDetail = ConstructActiveCallsDetail(droppedCalls);
+            ActiveCallsDetail activeCallsDetail;
+            lock (_devicesInCall)
+            {
+                activeCallsDetail = ConstructActiveCallsDetail(droppedCalls);
+            }
             if (activeCallsDetail == null) return;
 
             // upload to analytics service ...
@@ -131,8 +142,11 @@ namespace Sellano.vAnalytics.RealTime
 
             // Cleared only after a successful upload. If the upload fails, the new calls and
             // departed devices are kept and sent again next cycle.
-            _newCalls.Clear();
-            _devicesNoLongerInCall.Clear();
+            lock (_devicesInCall)
+            {
+                _newCalls.RemoveRange(0, activeCallsDetail.Type.ToLower().Contains("key") ? queuedCalls : activeCallsDetail.Calls.Count());
+                _devicesNoLongerInCall.ExceptWith(departedDevices);
+            }
 
             // Only "detail-key" uploads restart the key-frame interval. Deltas leave the timer
             // alone, so key frames keep coming on schedule.
@@ -185,7 +199,10 @@ namespace Sellano.vAnalytics.RealTime
         {
             _activeCalls = _adapter.GetCalls();
             // True when any device left a call since the last successful upload.
-            return _devicesNoLongerInCall.Any();
+            lock (_devicesInCall)
+            {
+                return _devicesNoLongerInCall.Any();
+            }
         }
 
         #endregion Send Calls Data
