@@ -116,8 +116,9 @@ namespace Sellano.vAnalytics.RealTime
             try
             {
                 startTime = (DateTime)registrationAlias["start_time"];
-                // SpecifyKind only relabels the value as UTC; it does not shift the clock time.
-                startTime = DateTime.SpecifyKind(startTime, DateTimeKind.Utc);
+                // A time without an offset is already UTC and only labelled so; one with an offset
+                // was read as local time and is converted.
+                startTime = startTime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(startTime, DateTimeKind.Utc) : startTime.ToUniversalTime();
             }
             catch (Exception ex)
             {
@@ -150,7 +151,7 @@ namespace Sellano.vAnalytics.RealTime
                     part.Name = (string) jo["display_name"];
                     try {
                         part.StartTime = (DateTime) jo["connect_time"];
-                        part.StartTime = DateTime.SpecifyKind(part.StartTime, DateTimeKind.Utc);                        
+                        part.StartTime = part.StartTime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(part.StartTime, DateTimeKind.Utc) : part.StartTime.ToUniversalTime();
                     }
                     catch (Exception ex)
                     {
