@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,7 +11,7 @@ namespace Sellano.vAnalytics.RealTime.Presence
     /// </summary>
     public class AliasPresenceManager
     {
-        private readonly Dictionary<string, PresenceStatus> _aliasState = new Dictionary<string, PresenceStatus>();
+        private readonly ConcurrentDictionary<string, PresenceStatus> _aliasState = new ConcurrentDictionary<string, PresenceStatus>();
         /// <summary>
         /// Address, then system id, then that system's last reported status. A later report from
         /// the same system overwrites its earlier one.
@@ -108,6 +109,8 @@ namespace Sellano.vAnalytics.RealTime.Presence
             {
                 return PresenceStatus.None;
             }
+            // Read without a lock: ReportStatusChange raises its event while holding its locks, so
+            // a lock here would deadlock with a thread that holds a handler's lock and asks this.
             return _aliasState.ContainsKey(address) ? _aliasState[address] : PresenceStatus.None;
         }
     }
