@@ -201,7 +201,8 @@ namespace Sellano.vAnalytics.RealTime.Presence
                 {
                     var deletedEndpointId = Convert.ToInt64(sDeletedEndpointId);
 
-                    var deletedEndpoint = _endpoints.ContainsKey(deletedEndpointId) ? _endpoints[deletedEndpointId] : null;
+                    var deletedEndpoint = _endpoints.ContainsKey(deletedEndpointId) ? _endpoints[deletedEndpointId]
+                        : _zoomRoomsById.Values.Concat(_zoomRoomsByEmail.Values).FirstOrDefault(e => e.id == deletedEndpointId);
                     if (deletedEndpoint != null)
                     {
                         var embeddedData = StringDataUtil.DecomposeData(deletedEndpoint.miscData);
@@ -335,13 +336,17 @@ namespace Sellano.vAnalytics.RealTime.Presence
         private void OnAliasPresenceStatusChange(string address, PresenceStatus status)
         {
             // Addresses that belong to no tracked endpoint are logged and ignored.
-            if (!_endpointAddresses.ContainsKey(address))
+            List<long> ids;
+            lock (_endpointAddresses)
             {
-                Logger.Warn("Endpoint corresponding to address \"{0}\" not found", address);
-                Logger.Debug("dictionary _endpointAddresses currently contains {0} entries", _endpointAddresses.Count);
-                return;
+                if (!_endpointAddresses.ContainsKey(address))
+                {
+                    Logger.Warn("Endpoint corresponding to address \"{0}\" not found", address);
+                    Logger.Debug("dictionary _endpointAddresses currently contains {0} entries", _endpointAddresses.Count);
+                    return;
+                }
+                ids = _endpointAddresses[address].ToList();
             }
-            var ids = _endpointAddresses[address];
             if (ids.Count == 0)
             {
                 Logger.Warn("No endpoints corresponding to address \"{0}\" found", address);
@@ -417,12 +422,17 @@ namespace Sellano.vAnalytics.RealTime.Presence
             // Returns None for an unknown id or an endpoint with no aliases. InCall returns at
             // once; otherwise the status with the highest numeric value among the aliases wins.
             var maxStatus = PresenceStatus.None;
-            if (!_endpoints.ContainsKey(id))
+            Endpoint endpoint;
+            lock (_endpoints)
+            {
+                _endpoints.TryGetValue(id, out endpoint);
+            }
+            if (endpoint == null)
             {
                 Logger.Warn("Unrecognized endpoint id {0}", id);
                 return maxStatus;
             }
-            foreach (var alias in _endpoints[id].Aliases)
+            foreach (var alias in endpoint.Aliases)
             {
                 var aliasStatus = AliasPresenceManager.Instance.Status(alias);
                 if (aliasStatus == PresenceStatus.InCall)
