@@ -223,7 +223,7 @@ namespace Sellano.vAnalytics.RealTime
 			if(doc is RealTimeKeyFrame){
 				// A copy, so later changes to the returned dictionary do not alter the baseline.
 				_prevData = (data == null) ?
-							null : new Dictionary<string, object>(data);
+							new Dictionary<string, object>() : new Dictionary<string, object>(data);
 			} else if (doc is RealTimeDeltaFrame){
 				// Only changed keys are merged; a key missing from later data stays in the
 				// baseline until the next key frame.
