@@ -214,9 +214,15 @@ namespace Sellano.vAnalytics.RealTime
                 e = new RefreshElementEventArgs<T> { Element = _activeElements[elementId], RefreshTime = DateTime.Now };
                 // The handler runs while the lock is held, so Add and Remove wait until it
                 // returns.
-                OnRefreshElementData(e);
-                // Putting the id back at the tail makes the refreshes round-robin.
-                _elementsOrder.Enqueue(elementId);
+                try
+                {
+                    OnRefreshElementData(e);
+                }
+                finally
+                {
+                    // Putting the id back at the tail makes the refreshes round-robin.
+                    _elementsOrder.Enqueue(elementId);
+                }
             }
         }
         protected virtual void OnRefreshElementData(RefreshElementEventArgs<T> e)
