@@ -264,7 +264,10 @@ namespace Sellano.vAnalytics.RealTime
 
             // The loop enumerates a snapshot, because removing from a dictionary while enumerating
             // it throws.
-            foreach (var activeCall in _activeCalls.ToArray())
+            KeyValuePair<string, ActiveCall>[] activeCallsSnapshot;
+            lock (_activeCalls)
+                activeCallsSnapshot = _activeCalls.ToArray();
+            foreach (var activeCall in activeCallsSnapshot)
             {
                 // With the default of 480 minutes, a call last updated at 02:00 UTC is dropped at
                 // the first poll after 10:00 UTC.
@@ -292,7 +295,9 @@ namespace Sellano.vAnalytics.RealTime
                 return;
 
             // Passing true forces a key frame, so the removed calls disappear downstream.
-            var activeCallsFrame = ConstructActiveCallsDetail(true);
+            ActiveCallsDetail activeCallsFrame;
+            lock (_activeCalls)
+                activeCallsFrame = ConstructActiveCallsDetail(true);
             if (activeCallsFrame == null)
                 return;
 
@@ -1013,7 +1018,9 @@ namespace Sellano.vAnalytics.RealTime
             {
                 Monitor.Enter(_deltaCallIds, ref lockTaken);
 
-                var activeCallsFrame = ConstructActiveCallsDetail(isAnyCallDropped);
+                ActiveCallsDetail activeCallsFrame;
+                lock (_activeCalls)
+                    activeCallsFrame = ConstructActiveCallsDetail(isAnyCallDropped);
                 if (activeCallsFrame == null)
                     return;
             
@@ -1095,7 +1102,9 @@ namespace Sellano.vAnalytics.RealTime
 
             var callId = callData.ConnectionInfo.CallId;
             // A call first seen here is stored only if a StartOrUpdate item marks it dirty.
-            var currentActiveCall = _activeCalls.ContainsKey(callId)
+            ActiveCall currentActiveCall;
+            lock (_activeCalls)
+                currentActiveCall = _activeCalls.ContainsKey(callId)
                                         ? _activeCalls[callId]
                                         : new ActiveCall {Id = callId, Protocol = MsDataLayerProtocol, MediaRouted = true};
             // in case of presentation need to properly locate the call ID in order to avoid key duplicate collision 
@@ -1220,7 +1229,8 @@ namespace Sellano.vAnalytics.RealTime
                 {
                     // Stored under the call's own id, which is the parent's id for a presentation
                     // sub-call.
-                    _activeCalls[currentActiveCall.Id] = currentActiveCall;
+                    lock (_activeCalls)
+                        _activeCalls[currentActiveCall.Id] = currentActiveCall;
                 }
             }
             return isCallEnded;
@@ -1436,6 +1446,7 @@ namespace Sellano.vAnalytics.RealTime
             // A call matches only when both its source and destination alias equal one of the two
             // URIs, in either order, so a presentation from B to A matches the call from A to B.
             // If several calls match, the last one enumerated wins.
+            lock (_activeCalls)
             foreach (var call in _activeCalls)
             {
                 var bySource = call.Value.SourceAlias == from || call.Value.SourceAlias == to;
