@@ -652,9 +652,8 @@ namespace Sellano.vAnalytics.RealTime
             // ------------------- ------------------- ------------------- -------------------
             foreach (var pair in prevCopy)
             {
-                // A vanished address is reported with its last known status, not with
-                // PresenceStatus.None.
-                AliasPresenceManager.Instance.ReportStatusChange(_statusCollector.System.id, pair.Key, pair.Value);
+                // A vanished address is reported with PresenceStatus.None.
+                AliasPresenceManager.Instance.ReportStatusChange(_statusCollector.System.id, pair.Key, PresenceStatus.None);
             }
         }
         
