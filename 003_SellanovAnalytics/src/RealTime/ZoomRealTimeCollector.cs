@@ -207,6 +207,25 @@ namespace Sellano.vAnalytics.RealTime
                     lock (_allVmrs)
                     {
                         _allVmrs.Remove(meetingUuid);
+                        foreach (var part in participant.Parent.Participants.ToList())
+                        {
+                            lock (_participantCache)
+                            {
+                                _participantCache.RemoveEntry(part.Id);
+                            }
+
+                            if (_zoomRoomParticipants.ContainsKey(part.Name))
+                                lock (_zoomRoomParticipants)
+                                {
+                                    _zoomRoomParticipants.Remove(part.Name);
+                                }
+
+                            if (_zoomRoomMeetings.ContainsKey(part.Name))
+                                lock (_zoomRoomMeetings)
+                                {
+                                    _zoomRoomMeetings.Remove(part.Name);
+                                }
+                        }
                     }
                 }
                 return participant;
@@ -331,14 +350,22 @@ namespace Sellano.vAnalytics.RealTime
 
         private void ProcessActiveVmrs(IEnumerable<ZoomDetailedMeeting> zoomMeetings)
         {
-            bool hasVmrRemoved = QueryActiveVmrs(zoomMeetings);
+            bool hasVmrRemoved;
+            lock (_allVmrs)
+            {
+                hasVmrRemoved = QueryActiveVmrs(zoomMeetings);
+            }
 
             // Building the detail, uploading it and clearing the delta set all happen under one
             // lock. Without it, the refresh thread could add a VMR id between the upload and the
             // Clear, and that change would never be sent.
             lock (_deltaActiveVmrIds)
             {
-                var vmrsDetail = ConstructActiveVmrsDetail(hasVmrRemoved);
+                ActiveVmrsDetail vmrsDetail;
+                lock (_allVmrs)
+                {
+                    vmrsDetail = ConstructActiveVmrsDetail(hasVmrRemoved);
+                }
                 if (vmrsDetail == null)
                     return;
 
@@ -688,8 +715,8 @@ namespace Sellano.vAnalytics.RealTime
         }
 
         /// <summary>
-        /// Only NotSupportedException is turned into default(T), which is null for the nullable
-        /// types used here. Any other exception from the converter reaches the caller.
+        /// Any exception from the converter is turned into default(T), which is null for the
+        /// nullable types used here.
         /// </summary>
         private T TryParseSafe<T>(string valueToParse)
         {
@@ -699,7 +726,7 @@ namespace Sellano.vAnalytics.RealTime
                 var value = (T)converter.ConvertFromString(valueToParse);
                 return value;
             }
-            catch (NotSupportedException)
+            catch (Exception)
             {
                 return default(T);
             }
