@@ -12,6 +12,10 @@ namespace Sellano.vAnalytics.Utils.Extensions
         {
             var type = typeof(T);
             var nullableType = Nullable.GetUnderlyingType(type);
+            if (@object == null && nullableType != null)
+            {
+                return default(T);
+            }
 
             try
             {
@@ -19,7 +23,7 @@ namespace Sellano.vAnalytics.Utils.Extensions
             }
             catch (Exception exception)
             {
-                // Null input for a value type also ends up here, because ChangeType throws, so
+                // Null input for a non-nullable value type also ends up here, because ChangeType throws, so
                 // ToOrDefault gives default(T) for it.
                 if (returnDefaultOnException)
                 {
