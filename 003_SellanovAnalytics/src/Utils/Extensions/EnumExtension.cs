@@ -26,6 +26,8 @@ namespace Sellano.vAnalytics.Utils.Extensions
             
                 // Get fieldinfo for this type
                 FieldInfo fieldInfo = type.GetField(value.ToString());
+                if (fieldInfo == null)
+                    return stringValue;
 
                 // Get the stringvalue attributes
                 StringValueAttribute[] attributes =
