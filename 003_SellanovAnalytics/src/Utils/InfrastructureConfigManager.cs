@@ -118,10 +118,14 @@ namespace Sellano.vAnalytics.Utils
                     if (dataCfg.ServerPort <= 0)
                     {
                         // A port of zero or less takes the first positive port of the same
-                        // provider in the default infrastructure. The port is written into the
-                        // cached entry, so it stays there until Reload.
+                        // provider in the default infrastructure, when it has one; otherwise the
+                        // port stays as it is. The port is written into the cached entry, so it
+                        // stays there until Reload.
                         DatabaseSettingsMap defaultSetting = defaultConfig.DefaultDbSettings.FirstOrDefault(cfg => cfg.ServerPort > 0 && cfg.DbProvider == dataCfg.DbProvider);
-                        dataCfg.ServerPort = defaultSetting.ServerPort;
+                        if (defaultSetting != null)
+                        {
+                            dataCfg.ServerPort = defaultSetting.ServerPort;
+                        }
                     }
                 }
             }
