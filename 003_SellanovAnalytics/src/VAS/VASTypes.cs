@@ -190,7 +190,7 @@ namespace Sellano.vAnalytics.VAS {
 		}
 
 		public bool IsPresenceServer() {
-			return extraInfo.Contains("presence");
+			return extraInfo != null && extraInfo.Contains("presence");
 		}
 
 		/// <summary>
