@@ -146,7 +146,7 @@ namespace Sellano.vAnalytics.RealTime
         /// <summary>
         /// Reports three groups in this order: addresses new since the last poll, addresses whose
         /// status changed, and addresses no longer present. Addresses no longer present are
-        /// reported with their last known status. Unchanged addresses are not reported. Works on
+        /// reported as None. Unchanged addresses are not reported. Works on
         /// copies, so neither map passed in is modified.
         /// </summary>
         private void DoChangeDetection(IDictionary<string, PresenceStatus> curr, IDictionary<string, PresenceStatus> prev)
@@ -181,7 +181,7 @@ namespace Sellano.vAnalytics.RealTime
             }
             foreach (KeyValuePair<string, PresenceStatus> kvp in prevCopy)
             {
-                AliasPresenceManager.Instance.ReportStatusChange(System.id, kvp.Key, kvp.Value);
+                AliasPresenceManager.Instance.ReportStatusChange(System.id, kvp.Key, PresenceStatus.None);
             }
         }
 

@@ -649,9 +649,9 @@ namespace Sellano.vAnalytics.RealTime
         {
             // Addresses only in the current snapshot are reported as new. Addresses in both are
             // reported only if their status changed. Addresses only in the previous snapshot are
-            // reported with their last status. Example: previous {a: Available, b: InCall} and
-            // current {a: InCall, c: NotAvailable} report c as NotAvailable, then a as InCall,
-            // then b as InCall.
+            // reported as None. Example: previous {a: Available, b: InCall} and current
+            // {a: InCall, c: NotAvailable} report c as NotAvailable, then a as InCall, then b as
+            // None.
             var statusesToReport = new Dictionary<string, PresenceStatus>(currentPresenceStatus);
             var statusesToClear = previousPresenceStatus != null ? new Dictionary<string, PresenceStatus>(previousPresenceStatus) : new Dictionary<string, PresenceStatus>();
             var statusesToOverride = new Dictionary<string, PresenceStatus>();
@@ -673,7 +673,7 @@ namespace Sellano.vAnalytics.RealTime
             }
             ReportStatusChange(statusesToReport);
             ReportStatusChange(statusesToOverride);
-            ReportStatusChange(statusesToClear);
+            ReportStatusChange(statusesToClear.ToDictionary(s => s.Key, s => PresenceStatus.None));
         }
 
         private void ReportStatusChange(IDictionary<string, PresenceStatus> statusesToReport)
