@@ -124,6 +124,22 @@ namespace Sellano.Tests.Libraries
         }
 
         [Fact]
+        public void ConferenceEnumerate_CtpsPagesOnIntEnumerateId()
+        {
+            using (var server = new TestHttpServer(r => Param(r, "enumerateID") == null
+                ? Rpc(M("enumerateID", "int", 7) + Array("conferences", Struct(M("conferenceName", "string", "Board"))))
+                : Rpc(Array("conferences", Struct(M("conferenceName", "string", "Support"))))))
+            {
+                var remote = new CodianRemote(server.Url, "admin", "pw") { IsCtps = true };
+
+                var conferences = remote.ConferenceEnumerate(Conference.FilterActive).ToList();
+
+                Assert.Equal(new[] { "Board", "Support" }, conferences.Select(c => c.Name));
+                Assert.Equal("int:7", Param(server.Requests[1], "enumerateID"));
+            }
+        }
+
+        [Fact]
         public void ParticipantEnumerate_ParsesParticipants()
         {
             using (var server = new TestHttpServer(r => Rpc(Array("participants", Struct(
