@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Threading.Tasks;
 using Sellano.vAnalytics.Collector;
 using Sellano.vAnalytics.RealTime;
 using Xunit;
@@ -79,6 +80,25 @@ namespace Sellano.Tests.Devices
                 Assert.Contains("<total_records>2</total_records>", users);
                 Assert.Contains("<lastLogin>2024-05-06T09:00:00Z</lastLogin>", users);
                 Assert.Contains("<geoInfo><country>GB</country><city>London</city></geoInfo>", users);
+            }
+        }
+
+        [Fact]
+        public async Task StatusStopsPagingOnceAllUsersAreListed()
+        {
+            using (var device = Start())
+            {
+                var system = device.System("BJN");
+                // A page size equal to the enterprise's user count.
+                _backend.WriteData("config.xml", "<config><configValue><key>van.bjn.apiLimit</key><value>2</value></configValue></config>");
+                _backend.NewServiceWrapper(config: false).Login();
+                var collector = CollectorFactory.CreateCollectorsForSystem(system).OfType<BjnStatusDataCollector>().Single();
+
+                var poll = Task.Run(() => collector.Poll());
+                Assert.Same(poll, await Task.WhenAny(poll, Task.Delay(TimeSpan.FromSeconds(60))));
+
+                Assert.Contains("<total_records>2</total_records>", device.Uploaded("documents", 1).Single());
+                Assert.Single(device.Requests(), r => r.Contains("/users?pageNumber="));
             }
         }
 
