@@ -6,6 +6,7 @@ using Sellano.Common;
 using Sellano.vAnalytics.Config;
 using Sellano.vAnalytics.Config.DeviceSettings;
 using Sellano.vAnalytics.Config.Validation;
+using Sellano.vAnalytics.VAS;
 using Xunit;
 
 namespace Sellano.Tests.Config
@@ -161,6 +162,16 @@ namespace Sellano.Tests.Config
 
             Assert.Equal(hasErrors, ControlValidation.HasValidationErrors(settings.ActiveStage.Controls));
             Assert.Equal(hasErrors, Find<Label>(settings, "lblHostnameError").Visible);
+        }
+
+        [Fact]
+        public void ValidatedSystemKeepsItsAdditionalDatabases()
+        {
+            // What ConfigManager does after a passing test: the component takes the tested system's values.
+            var component = new Component(new ViSystem { type = "TMS", host = "sql01", connInfo = "DatabaseName=cdr;DatabaseName2=cdr2;" });
+            component.UpdateValues(component.GetViSystem(null, true));
+
+            Assert.Equal("cdr2", component.AdditionalDatabaseConnectionInfo[2].DatabaseName);
         }
     }
 }
