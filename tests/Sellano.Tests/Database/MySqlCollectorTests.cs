@@ -100,6 +100,33 @@ namespace Sellano.Tests.Database
         }
 
         [Fact]
+        public void DateAndIdDeltaFetchesAModifiedRowOnceAndKeepsItsPlace()
+        {
+            Load("voipmonitor");
+            using (var family = new DeviceFamily(_backend, "database", start: false))
+            {
+                // A system id of its own keeps its progress apart from the other Wire test's.
+                var system = new ViSystem(family.System("WIRE")) { id = 1902 };
+                system.configValues = new[] { new ConfigValue { key = "WireData.definition", value =
+                    "<Definition><DeltaFetchSet name=\"calls\"><Table name=\"cdr\" type=\"ByDateAndId\" key=\"calldate;ID\"/></DeltaFetchSet></Definition>" } };
+                Func<int, string[]> poll = n =>
+                {
+                    Assert.True(CollectorFactory.CreateCollectorsForSystem(system).Single().Poll());
+                    return Values(Documents(family, n, "Wire 1:WireData")[n - 1].Item2, "cdr", "ID");
+                };
+                Assert.Equal(new[] { "1", "2", "3" }, poll(1));
+
+                // A low id modified later than the highest id, then rows added with earlier dates.
+                MySqlUtil.ExecuteScalar(Connection("voipmonitor"), "UPDATE cdr SET calldate = '2024-06-01 00:00:00' WHERE ID = 1");
+                Assert.Equal(new[] { "1" }, poll(2));
+                MySqlUtil.ExecuteScalar(Connection("voipmonitor"), "INSERT INTO cdr (ID, calldate, caller) VALUES (4, '2024-05-02 08:00:00', 'new')");
+                Assert.Equal(new[] { "4" }, poll(3));
+                MySqlUtil.ExecuteScalar(Connection("voipmonitor"), "INSERT INTO cdr (ID, calldate, caller) VALUES (5, '2024-05-03 08:00:00', 'new')");
+                Assert.Equal(new[] { "5" }, poll(4));
+            }
+        }
+
+        [Fact]
         public void VidyoPollsThePortalApiAndTheCdrDatabaseAndTestsEachPart()
         {
             Load("portal2");
