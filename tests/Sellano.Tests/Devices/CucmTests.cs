@@ -118,6 +118,24 @@ namespace Sellano.Tests.Devices
             }
         }
 
+        [Fact]
+        public void DataCollectorAsksAgainWithTheSuggestedRowCountWhenATableIsTooLarge()
+        {
+            var collectors = CollectorFactory.CreateCollectorsForSystem(Login("<configValue><key>van.cucm.otherDataTables</key><value>bigtable</value></configValue>"));
+            try
+            {
+                Assert.True(collectors.OfType<CucmDataCollector>().Single().Poll());
+
+                var otherData = Documents(5).Single(d => d[0] == "cucm1:OtherData");
+                Assert.Contains("<Table name=\"bigtable\">", otherData[2]);
+                Assert.Contains("<name>big one</name>", otherData[2]);
+            }
+            finally
+            {
+                collectors.ForEach(c => c.Dispose());
+            }
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
