@@ -1,6 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Sellano.vAnalytics.Collector;
 using Sellano.vAnalytics.RealTime;
+using Sellano.vAnalytics.VAS;
 using Xunit;
 
 namespace Sellano.Tests.Devices
@@ -37,6 +41,31 @@ namespace Sellano.Tests.Devices
                 Assert.Contains(docs, d => d.Contains("Zoom 1:webinars") && d.Contains("<uuid>webDDD4</uuid>"));
                 Assert.Contains(docs, d => d.Contains("Zoom 1:crcPortUsage") && d.Contains("<max_usage>2</max_usage>"));
                 Assert.Contains(device.Requests(), r => r.Contains("/v1/metrics/meetings -> 429"));
+            }
+        }
+
+        [Fact]
+        public void CdrLogAsksAgainForTheDayThatIsNotOver()
+        {
+            // The stand-in's data with its port usage dated today.
+            var source = Path.Combine(BackendFixture.RepoRoot, "stubs", "DeviceServer", "data", "zoom");
+            var data = Path.Combine(_backend.Root, "zoom-today");
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(data + file.Substring(source.Length)));
+                File.Copy(file, data + file.Substring(source.Length), true);
+            }
+            var crc = Path.Combine(data, "POST", "v1", "metrics", "crc", "index.xml");
+            File.WriteAllText(crc, File.ReadAllText(crc).Replace("2024-05-06T00:00:00Z", DateTime.UtcNow.ToString("yyyy-MM-dd") + "T00:00:00Z"));
+            using (var device = new DeviceFamily(_backend, "zoom", deviceData: data))
+            {
+                // A system id of its own, so the other Zoom tests' documents are not its last ones, nor its documents theirs.
+                var system = new ViSystem(device.System("ZOOM")) { id = 1901 };
+                CollectorFactory.CreateCollectorsForSystem(system).OfType<ZoomCdrLogCollector>().Single().Poll();
+
+                var usage = device.Uploaded("documents", 3).Single(d => d.Contains("Zoom 1:crcPortUsage"));
+                var cursor = long.Parse(Regex.Match(usage, "CrcPortUsage=(\\d+)").Groups[1].Value) * TimeSpan.TicksPerMillisecond;
+                Assert.True(cursor <= DateTime.UtcNow.Ticks, "the cursor moved past today");
             }
         }
 
