@@ -30,7 +30,7 @@ namespace Sellano.vAnalytics.Service
 
                     s.ConstructUsing(name => new vAnalyticsDataCollectorService());
                     s.WhenStarted((tc, hostControl) => tc.Start(hostControl, GetArgs(args)));
-                    s.WhenStopped((tc, hostConrol) => tc.Stop(hostConrol));
+                    s.WhenStopped((tc, hostControl) => tc.Stop(hostControl));
                 });
                 x.RunAsLocalSystem();
 
@@ -89,8 +89,7 @@ namespace Sellano.vAnalytics.Service
             // When a saved file exists, its lines replace the given arguments entirely.
             if (File.Exists(GetParamsFileName(args)))
             {
-                var lines = File.ReadAllLines(GetParamsFileName(args));
-                return lines;
+                return File.ReadAllLines(GetParamsFileName(args));
             }
             else
                 return args;

@@ -41,10 +41,10 @@ namespace Sellano.vAnalytics.Service
                 NLog.LogManager.GetCurrentClassLogger().Debug("On Start instance: {0}, appdatahome: {1}", _instance, _appDataHome);
                 // The job and the command listener run on separate threads, so OnStart returns
                 // while both keep working.
-                var sThread = new Thread(StartService);
-                sThread.Start();
-                var cThread = new Thread(ProcessCommands);
-                cThread.Start();
+                var jobThread = new Thread(StartService);
+                jobThread.Start();
+                var commandThread = new Thread(ProcessCommands);
+                commandThread.Start();
                 base.OnStart(args);
 
             }
@@ -261,7 +261,7 @@ namespace Sellano.vAnalytics.Service
         }
 
 
-        private void ConfigureLogging(string targetDir, string instanceName)
+        private void ConfigureLogging(string appDataHome, string instanceName)
         {
             // A config file in the working directory takes precedence over everything below.
             if (System.IO.File.Exists("NLog.config"))
@@ -272,28 +272,26 @@ namespace Sellano.vAnalytics.Service
             var logConfiguration = new NLog.Config.LoggingConfiguration();
             // Logs go to a sibling folder. "C:\Data\App\" becomes "C:\Data\App\..\Logs\" ("/" on Unix). An empty
             // home gives a relative file name.
-            var backTrace = !string.IsNullOrWhiteSpace(targetDir) ? targetDir.TrimEnd('"').TrimEnd('\'').TrimEnd('\\').TrimEnd('/') + @"\..\Logs\".Replace('\\', System.IO.Path.DirectorySeparatorChar) : "";
-
-            targetDir = backTrace;
+            var logDir = !string.IsNullOrWhiteSpace(appDataHome) ? appDataHome.TrimEnd('"').TrimEnd('\'').TrimEnd('\\').TrimEnd('/') + @"\..\Logs\".Replace('\\', System.IO.Path.DirectorySeparatorChar) : "";
 
 
             var logfile = new NLog.Targets.FileTarget()
             {
-                FileName = targetDir + (!string.IsNullOrWhiteSpace(instanceName) ? instanceName + ".log" : "sellano.log"),
+                FileName = logDir + (!string.IsNullOrWhiteSpace(instanceName) ? instanceName + ".log" : "sellano.log"),
                 Layout = new NLog.Layouts.SimpleLayout("${longdate}|${level:uppercase=true}|${logger}|${message}   ${exception:format=message,type,stacktrace:separator=\n}")
             };
             logConfiguration.AddTarget("logfile", logfile);
-            var rule = new NLog.Config.LoggingRule("*", NLog.LogLevel.Debug, logfile);
+            var fileRule = new NLog.Config.LoggingRule("*", NLog.LogLevel.Debug, logfile);
 
-            logConfiguration.LoggingRules.Add(rule);
+            logConfiguration.LoggingRules.Add(fileRule);
 
             var logconsole = new NLog.Targets.ConsoleTarget()
             {
                 Layout = new NLog.Layouts.SimpleLayout("${longdate}|${level:uppercase=true}|${logger}|${message}   ${exception:format=message,type,stacktrace:separator=\n}")
             };
             logConfiguration.AddTarget("console", logconsole);
-            var rule2 = new NLog.Config.LoggingRule("*", NLog.LogLevel.Trace, logconsole);
-            logConfiguration.LoggingRules.Add(rule2);
+            var consoleRule = new NLog.Config.LoggingRule("*", NLog.LogLevel.Trace, logconsole);
+            logConfiguration.LoggingRules.Add(consoleRule);
 
             NLog.LogManager.Configuration = logConfiguration;
 
