@@ -22,9 +22,9 @@ namespace Sellano.CodianRemoteManagement
         }
 
         private String _methodName = "";
-        public CodianApiRequest(String mName)
+        public CodianApiRequest(String methodName)
         {
-            _methodName = mName;
+            _methodName = methodName;
             _requestParams = new List<XmlRpcMember>();
         }
 

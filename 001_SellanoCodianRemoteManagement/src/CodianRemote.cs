@@ -125,8 +125,7 @@ namespace Sellano.CodianRemoteManagement
             // The DateTime constructor throws ArgumentOutOfRangeException for an impossible value
             // such as month 13 or hour 24, and nothing here catches it. The result has
             // DateTimeKind.Unspecified.
-            var retVal = new DateTime(year, month, day, hour, minute, second);
-            return retVal;
+            return new DateTime(year, month, day, hour, minute, second);
         }
 
         /// <summary>
@@ -1613,18 +1612,18 @@ namespace Sellano.CodianRemoteManagement
                         foreach (XPathNavigator confNav in itConfs)
                         {
                             var conf = new Conference();
-                            var itStructs = confNav.Select("member");
-                            foreach (XPathNavigator structNav in itStructs)
+                            var members = confNav.Select("member");
+                            foreach (XPathNavigator memberNav in members)
                             {
-                                var key = ValueAtSingleNode(structNav, "name");
+                                var key = ValueAtSingleNode(memberNav, "name");
 
                                 if (key.Equals(ParamConferenceName))
                                 {
-                                    conf.Name = ValueAtSingleNode(structNav, "value/string");
+                                    conf.Name = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals(ParamNumericId))
                                 {
-                                    conf.NumericId = ValueAtSingleNode(structNav, "value/string");
+                                    conf.NumericId = ValueAtSingleNode(memberNav, "value/string");
                                 }
                             }
 
@@ -1785,54 +1784,54 @@ namespace Sellano.CodianRemoteManagement
                         {
                             var part = new Participant();
 
-                            var itStructs = partNav.Select("member");
-                            foreach (XPathNavigator structNav in itStructs)
+                            var members = partNav.Select("member");
+                            foreach (XPathNavigator memberNav in members)
                             {
-                                var key = ValueAtSingleNode(structNav, "name");
+                                var key = ValueAtSingleNode(memberNav, "name");
 
                                 if (key.Equals(ParamConferenceName))
                                 {
-                                    part.ConferenceName = ValueAtSingleNode(structNav, "value/string");
+                                    part.ConferenceName = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals(ParamAutoAttendantUniqueId))
                                 {
-                                    part.AutoAttendantUniqueId = ValueAtSingleNode(structNav, "value/string");
+                                    part.AutoAttendantUniqueId = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals(ParamParticipantName))
                                 {
-                                    part.Name = ValueAtSingleNode(structNav, "value/string");
+                                    part.Name = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals(ParamParticipantType))
                                 {
-                                    part.Type = ValueAtSingleNode(structNav, "value/string");
+                                    part.Type = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals(ParamParticipantProtocol))
                                 {
-                                    part.Protocol = ValueAtSingleNode(structNav, "value/string");
+                                    part.Protocol = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals("callState"))
                                 {
-                                    part.CallState = ValueAtSingleNode(structNav, "value/string");
+                                    part.CallState = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals("callDirection"))
                                 {
-                                    part.CallDirection = ValueAtSingleNode(structNav, "value/string");
+                                    part.CallDirection = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals("address"))
                                 {
-                                    part.Address = ValueAtSingleNode(structNav, "value/string");
+                                    part.Address = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals("displayName"))
                                 {
-                                    part.DisplayName = ValueAtSingleNode(structNav, "value/string");
+                                    part.DisplayName = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals("videoTxCodec"))
                                 {
-                                    part.VideoTxCodec = ValueAtSingleNode(structNav, "value/string");
+                                    part.VideoTxCodec = ValueAtSingleNode(memberNav, "value/string");
                                 }
                                 else if (key.Equals("connectTime"))
                                 {
-                                    part.ConnectTime = ValueAtSingleNode(structNav, "value/dateTime.iso8601");
+                                    part.ConnectTime = ValueAtSingleNode(memberNav, "value/dateTime.iso8601");
                                 }
                             }
 

@@ -99,9 +99,9 @@ namespace Sellano.CucmRemoteManagement
             var filenameList = new List<String>();
             // result is actually a System.Xml.XmlNode[]
 
-            foreach (var filename in ((System.Xml.XmlNode[]) result).Where(n => n.Name != "xsi:type"))
+            foreach (var fileNameNode in ((System.Xml.XmlNode[]) result).Where(n => n.Name != "xsi:type"))
             {
-                filenameList.Add(filename.InnerXml);
+                filenameList.Add(fileNameNode.InnerXml);
             }
             
             return filenameList;
