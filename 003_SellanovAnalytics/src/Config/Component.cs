@@ -310,12 +310,12 @@ namespace Sellano.vAnalytics.Config
             {
                 if (connInfos.ContainsKey("skypeFEServer"))
                 {
-                    SkypeFEServer = Convert.ToString(connInfos["skypeFEServer"]);
+                    SkypeFEServer = connInfos["skypeFEServer"];
                 }
 
                 if (connInfos.ContainsKey("skypeFEServerUsername"))
                 {
-                    SkypeFEServerUsername = Convert.ToString(connInfos["skypeFEServerUsername"]);
+                    SkypeFEServerUsername = connInfos["skypeFEServerUsername"];
                 }
 
                 // The password is decrypted only when a username is known, because the cipher is
@@ -324,7 +324,7 @@ namespace Sellano.vAnalytics.Config
                 {
                     PwdCipher cipher = CipherFactory.Create("SimpleCipher", SkypeFEServerUsername);
 
-                    SkypeFEServerPassword = Convert.ToString(connInfos["skypeFEServerPassword"]);
+                    SkypeFEServerPassword = connInfos["skypeFEServerPassword"];
                     SkypeFEServerPassword = cipher.Decrypt(SkypeFEServerPassword);
                 }
             }
@@ -860,19 +860,19 @@ namespace Sellano.vAnalytics.Config
             {
                 if (connInfos.ContainsKey("skypeFEServer"))
                 {
-                    SkypeFEServer = Convert.ToString(connInfos["skypeFEServer"]);
+                    SkypeFEServer = connInfos["skypeFEServer"];
                 }
 
                 if (connInfos.ContainsKey("skypeFEServerUsername"))
                 {
-                    SkypeFEServerUsername = Convert.ToString(connInfos["skypeFEServerUsername"]);
+                    SkypeFEServerUsername = connInfos["skypeFEServerUsername"];
                 }
 
                 if (!string.IsNullOrEmpty(SkypeFEServerUsername) && connInfos.ContainsKey("skypeFEServerPassword"))
                 {
                     PwdCipher cipher = CipherFactory.Create("SimpleCipher", SkypeFEServerUsername);
 
-                    SkypeFEServerPassword = Convert.ToString(connInfos["skypeFEServerPassword"]);
+                    SkypeFEServerPassword = connInfos["skypeFEServerPassword"];
                     SkypeFEServerPassword = cipher.Decrypt(SkypeFEServerPassword);
                 }
             }

@@ -383,7 +383,7 @@ namespace Sellano.vAnalytics.Config
                 if (controls != null && controls.Any())
                 {
                     Type activeControlType = null;
-                    DeviceConfigMapping deivceConfigCtrl = null;
+                    DeviceConfigMapping currentMapping = null;
                     if (stepDeviceComponent1.CurrentControlType == null)
                     {
                         // With no control shown yet, the first mapping by ControlOrder is used.
@@ -394,9 +394,9 @@ namespace Sellano.vAnalytics.Config
                         // SingleOrDefault throws if two mappings for this type share a
                         // ControlType, so each control type may appear once per infrastructure
                         // type.
-                        deivceConfigCtrl = controls.SingleOrDefault(ctrl => ctrl.ControlType == stepDeviceComponent1.CurrentControlType);
-                        if (deivceConfigCtrl != null)
-                            activeControlType = deivceConfigCtrl.ControlType;
+                        currentMapping = controls.SingleOrDefault(ctrl => ctrl.ControlType == stepDeviceComponent1.CurrentControlType);
+                        if (currentMapping != null)
+                            activeControlType = currentMapping.ControlType;
                     }
 
                     // The hosted page is matched by exact runtime type, not by subclass. If none
@@ -417,13 +417,13 @@ namespace Sellano.vAnalytics.Config
                             }
                             else
                             {
-                                deivceConfigCtrl = controls.ToList().Next(deivceConfigCtrl);
-                                if (deivceConfigCtrl != null)
+                                currentMapping = controls.ToList().Next(currentMapping);
+                                if (currentMapping != null)
                                 {
                                     // Activator needs a public parameterless constructor. The "as"
                                     // cast yields null for a type that is not a
                                     // BaseDeviceSettingsControl.
-                                    stepDeviceComponent1.SetControl(Activator.CreateInstance(deivceConfigCtrl.ControlType) as BaseDeviceSettingsControl, false);
+                                    stepDeviceComponent1.SetControl(Activator.CreateInstance(currentMapping.ControlType) as BaseDeviceSettingsControl, false);
                                     return;
                                 }
                             }
@@ -437,12 +437,12 @@ namespace Sellano.vAnalytics.Config
                             }
                             else
                             {
-                                deivceConfigCtrl = controls.ToList().Previous(deivceConfigCtrl);
-                                if (deivceConfigCtrl != null)
+                                currentMapping = controls.ToList().Previous(currentMapping);
+                                if (currentMapping != null)
                                 {
                                     // Moving back passes true to SetControl, while moving forward
                                     // passes false.
-                                    curControl = Activator.CreateInstance(deivceConfigCtrl.ControlType) as BaseDeviceSettingsControl;
+                                    curControl = Activator.CreateInstance(currentMapping.ControlType) as BaseDeviceSettingsControl;
                                     stepDeviceComponent1.SetControl(curControl, true);
                                     return;
                                 }

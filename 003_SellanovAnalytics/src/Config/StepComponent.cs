@@ -956,7 +956,7 @@ namespace Sellano.vAnalytics.Config
         /// <summary>
         /// Clears any previous run's results so both groups start unvalidated.
         /// </summary>
-        private void EnterValidation1()
+        private void ResetValidationResults()
         {
             ClearValidationErrorMessages();
             iconError1.Visible = false;
@@ -972,7 +972,7 @@ namespace Sellano.vAnalytics.Config
             grpAcanoOptions.Visible = false;
         }
 
-        private void EnterValidation2()
+        private void ShowValidationInProgress()
         {
             lblValidWait.Visible = true;
             iconProgress.Visible = true;
@@ -988,7 +988,7 @@ namespace Sellano.vAnalytics.Config
             _cancellationTokenSource = new CancellationTokenSource();
             _cancellationToken = _cancellationTokenSource.Token;
 
-            EnterValidation1();
+            ResetValidationResults();
 
             if (!ValidateAllUserInputs())
             {
@@ -997,7 +997,7 @@ namespace Sellano.vAnalytics.Config
             }
             if (grpAppSettings.Visible)
             {
-                EnterValidation2();
+                ShowValidationInProgress();
                 
                 // For DMA comp type, Add port 8443 if not exists
                 SetDMAHostName();
@@ -1015,7 +1015,7 @@ namespace Sellano.vAnalytics.Config
             }
             else
             {
-                EnterValidation2();
+                ShowValidationInProgress();
                 if (grpDBSettings.Visible)
                 {
                     if (!grpAppSettings.Visible || _appSettingsValidated)
@@ -1108,7 +1108,7 @@ namespace Sellano.vAnalytics.Config
         /// <summary>
         /// Caps the call count at 125 for X2 and 250 for X3. VM and any other type have no cap.
         /// </summary>
-        private int SetMax720pCalls( int value )
+        private int ClampMax720pCalls( int value )
         {
             if ( cmbAcanoServerTypes.Text == "X2" && value > 125 )
             {
@@ -1128,7 +1128,7 @@ namespace Sellano.vAnalytics.Config
             {
                 // When clamping changes the text, TextChanged re-enters this method. The clamped
                 // value then passes unchanged, so the recursion ends.
-                n = SetMax720pCalls(n);
+                n = ClampMax720pCalls(n);
                 txtAcanoMax720pCalls.Text = n.ToString();
                 // This is the inverse of SetAcano720pCalls: 250 calls give a limit of 6000 tokens.
                 // A loaded limit that is not a multiple of 24 is rounded down once this runs.

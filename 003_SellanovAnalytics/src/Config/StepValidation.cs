@@ -62,9 +62,9 @@ namespace Sellano.vAnalytics.Config
                 iconProgress4.Visible = true;
                 Application.DoEvents();
 
-                var fetchCompentResult = (await Task.Factory.StartNew(() => FetchExistingComponents(this))).Result;
+                var componentCount = (await Task.Factory.StartNew(() => FetchExistingComponents(this))).Result;
                 // -1 means failure. Zero is a valid count, and a null list also counts as zero.
-                if (fetchCompentResult != -1)
+                if (componentCount != -1)
                 {
                     Application.DoEvents();
                     iconProgress4.Visible = false;
@@ -72,7 +72,7 @@ namespace Sellano.vAnalytics.Config
                     Application.DoEvents();
                     lblNumberFound.Visible = true;
                     // A count of 3 shows "(3 found)".
-                    lblNumberFound.Text = "(" + fetchCompentResult + " found)";
+                    lblNumberFound.Text = "(" + componentCount + " found)";
                     Application.DoEvents();
                     cmdNext.Enabled = true;
                 }

@@ -44,9 +44,9 @@ namespace Sellano.vAnalytics.Config.Attributes {
 
             // Splits on commas and trims each entry, matching how the attribute parses its names.
             if (!string.IsNullOrEmpty(infNames)) {
-                string[] infArry = infNames.Split(',');
-                var infList = infArry.Select(infrastructureName => infrastructureName.Trim()).ToArray();
-                InfrastructureTypeNames.AddRange(infList);
+                string[] names = infNames.Split(',');
+                var trimmedNames = names.Select(infrastructureName => infrastructureName.Trim()).ToArray();
+                InfrastructureTypeNames.AddRange(trimmedNames);
             }
         }
 

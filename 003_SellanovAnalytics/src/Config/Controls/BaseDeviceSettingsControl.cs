@@ -81,11 +81,11 @@ namespace Sellano.vAnalytics.Config.Controls
 
 		public bool IsLastControlOfInfrastructure {
 			get {
-				var controlSettings = _configManager.CurrentComponent.ComponentSysDefType;
+				var infrastructureType = _configManager.CurrentComponent.ComponentSysDefType;
 				// Only the control with the highest ControlOrder counts as last, matched by exact
 				// runtime type. Last throws if no controls are registered for the type.
-				var attributeReflection = DeviceConfigManager.GetDeviceConfigControl(controlSettings).OrderBy(item => item.ControlOrder).Last();
-				return attributeReflection.ControlType == this.GetType();
+				var lastMapping = DeviceConfigManager.GetDeviceConfigControl(infrastructureType).OrderBy(item => item.ControlOrder).Last();
+				return lastMapping.ControlType == this.GetType();
 			}
 		}
 

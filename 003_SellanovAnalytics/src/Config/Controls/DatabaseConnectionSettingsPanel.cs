@@ -397,7 +397,7 @@ namespace Sellano.vAnalytics.Config.Controls
 	        cancellationToken.ThrowIfCancellationRequested();
 	        if (!isMsSqlServer)
 	        {
-		        var isNotDatabaseServer = new InfrastructureMessageBox
+		        var notDatabaseServerMessage = new InfrastructureMessageBox
 		        {
 			        Message = InfrastructureConfigManager.GetMessage(InfrastructureMessageType.ValidationError_IsNotDatabaseServer,
 														Context.ConfigManager.ShortInfrastructureType),
@@ -405,7 +405,7 @@ namespace Sellano.vAnalytics.Config.Controls
 														Context.ConfigManager.ShortInfrastructureType)
 				};
 		        Logger.Debug("Validation IsMsSqlServer failed. Error message box shown");
-		        ShowError(isNotDatabaseServer.Message, isNotDatabaseServer.Title);
+		        ShowError(notDatabaseServerMessage.Message, notDatabaseServerMessage.Title);
 		        return false;
 	        }
 	        
@@ -451,10 +451,10 @@ namespace Sellano.vAnalytics.Config.Controls
             if (!string.IsNullOrEmpty(defaultDbTable))
             {
 				Logger.Debug("IsTableExists Validation started with DBTable: {0}", defaultDbTable);
-				var isMandatoryTableExits = Validator.DoesTableExist(ConnectionString, defaultDbTable, Context.DbSettings.DbProvider);
-				Logger.Debug("IsTableExists Validation finished with {0} result", isMandatoryTableExits);
+				var mandatoryTableExists = Validator.DoesTableExist(ConnectionString, defaultDbTable, Context.DbSettings.DbProvider);
+				Logger.Debug("IsTableExists Validation finished with {0} result", mandatoryTableExists);
 				cancellationToken.ThrowIfCancellationRequested();
-                if (!isMandatoryTableExits)
+                if (!mandatoryTableExists)
                 {
                     var missingTable = new InfrastructureMessageBox
                     {
@@ -521,8 +521,8 @@ namespace Sellano.vAnalytics.Config.Controls
 			// is set. In every other case it stays hidden, as the designer leaves it.
 			if (Context.DbSettings.DbProvider == DbProvider.MsSql)
 			{
-				var isSqlAuthenticationShowed = Context.ConfigManager.GetConfigValue<bool>("van.configUtility.db.windowsAuth.display");
-				checkboxDbUseWindowsAuth.Visible = isSqlAuthenticationShowed;
+				var showWindowsAuth = Context.ConfigManager.GetConfigValue<bool>("van.configUtility.db.windowsAuth.display");
+				checkboxDbUseWindowsAuth.Visible = showWindowsAuth;
 			}
 		}
 

@@ -107,14 +107,14 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
         private void panelConnectionSettings_Validating(object sender, System.ComponentModel.CancelEventArgs e)
         {
             Logger.Debug("panelConnectionSettings_Validating Validation started");
-            var  cancellationManager    = _cancellationManager.GetCancellationTokenForCurrentThread();
+            var  cancellationToken    = _cancellationManager.GetCancellationTokenForCurrentThread();
             Logger.Debug("IsServerComponentDuplicate Validation started with txtDBServerHostIP: {0}, _configManager.CurrentComponent.Id: {1}, _configManager.CurrentComponent.ComponentType: {2}", 
                 txtAppServerHostIPURL.Text, _configManager.CurrentComponent.Id, _configManager.CurrentComponent.ComponentType);
             var duplicateResult = Validator.IsServerComponentDuplicate(txtAppServerHostIPURL.Text, _configManager.CurrentComponent.Id, _configManager.CurrentComponent.ComponentType);
             Logger.Debug("IsServerComponentDuplicate Validation finished with {0} result", duplicateResult.IsValid);
             // Cancellation is checked after each slow validator call, so a cancelled wizard shows
             // no dialogs for a stale result.
-            cancellationManager.ThrowIfCancellationRequested();
+            cancellationToken.ThrowIfCancellationRequested();
             // When there are no messages but the result is invalid, the duplicate only needs the
             // user's consent. Answering No fails the stage, and answering Yes goes on to the
             // reachability check.
@@ -172,7 +172,7 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
             Logger.Debug("Starting Validation IsAbleToConnect with host: {0} and port: {1}",hostname, portInt);
             var result = Validator.IsAbleToConnect(hostname, portInt);
             Logger.Debug("Validation IsAbleToConnect finished with {0} result.", result);
-            cancellationManager.ThrowIfCancellationRequested();
+            cancellationToken.ThrowIfCancellationRequested();
             if (!result)
             {
                 var validationErrorMessage = new InfrastructureMessageBox()
@@ -191,7 +191,7 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
         private void panelCredentialSettings_Validating(object sender, System.ComponentModel.CancelEventArgs e)
         {
             Logger.Debug("panelCredentialSettings Validation started");
-             var cancellationManager = _cancellationManager.GetCancellationTokenForCurrentThread();
+             var cancellationToken = _cancellationManager.GetCancellationTokenForCurrentThread();
 
             // The component must hold the current hostname and credentials before GetViSystem
             // runs, because the test connection is built from CurrentComponent and not from the
@@ -201,7 +201,7 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
             Logger.Debug("PerformDoTestConnection Validation started with ComponentType: {0}", _configManager.ShortInfrastructureType);
             var performDoTestConnectionResult = Validator.PerformDoTestConnection(_configManager.CurrentComponent.GetViSystem(null, true));
             Logger.Debug("PerformDoTestConnection Validation finished. Result: {0}", performDoTestConnectionResult);
-            cancellationManager.ThrowIfCancellationRequested();
+            cancellationToken.ThrowIfCancellationRequested();
             if (!performDoTestConnectionResult.Status)
             {
                 Logger.Debug("Validation PerformDoTestConnection failed. Error message box shown");
@@ -306,10 +306,10 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
 
         private void ExchangeTypeReset(object sender, EventArgs e)
         {
-            var window  = sender as CheckBox;
+            var checkBox  = sender as CheckBox;
             if (Created)
             {
-                if (window != null && window.Checked)
+                if (checkBox != null && checkBox.Checked)
                 {
                     // The Tag keeps the hostname typed by the user, so unchecking Office 365 can
                     // restore it. If nothing was stored, unchecking leaves the field empty.
@@ -327,7 +327,7 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
             {
                 // Before the control is created, only ReadOnly is synced, so setting Checked while
                 // loading does not overwrite the loaded hostname or the stored Tag.
-                txtAppServerHostIPURL.ReadOnly = window != null && window.Checked;
+                txtAppServerHostIPURL.ReadOnly = checkBox != null && checkBox.Checked;
             }
         }
 
@@ -357,16 +357,16 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
 
             // For Exchange, the Office 365 checkbox and its label take the place of the SSL
             // controls at the same positions.
-            var  controlSSl     = new  { checkbox = panel.Controls["checkboxUseSsl"], label = panel.Controls["labelUseSsl"] };
-            controlSSl.checkbox.Visible = false;
-            controlSSl.label.Visible    = false;
+            var  sslControls     = new  { checkbox = panel.Controls["checkboxUseSsl"], label = panel.Controls["labelUseSsl"] };
+            sslControls.checkbox.Visible = false;
+            sslControls.label.Visible    = false;
            
             var exchangeLabel = new Label
             {
                 CausesValidation = false,
                 Font = new Font("Calibri", 10.17801F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0))),
                 Size = new System.Drawing.Size(193, 17),
-                Location = new Point(controlSSl.label.Location.X,controlSSl.label.Location.Y),
+                Location = new Point(sslControls.label.Location.X,sslControls.label.Location.Y),
                 TabIndex = panel.TabIndex + 1,
                 TextAlign = System.Drawing.ContentAlignment.MiddleRight,
                 Visible = true,
@@ -374,10 +374,10 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
                 Text = "Use Office 365:"
             };
 
-            var exchangeType = new CheckBox
+            var office365CheckBox = new CheckBox
             {
                 CausesValidation = false,
-                Location = new Point(controlSSl.checkbox.Location.X, controlSSl.checkbox.Location.Y),
+                Location = new Point(sslControls.checkbox.Location.X, sslControls.checkbox.Location.Y),
                 Size = new Size(15, 14),
                 TabIndex = panel.TabIndex + 1,
                 UseVisualStyleBackColor = true,
@@ -388,7 +388,7 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
 
             // The checkbox starts checked, so the hostname starts read-only. No handler runs yet
             // because none are attached at this point.
-            if (exchangeType.Checked)
+            if (office365CheckBox.Checked)
             {
                 txtAppServerHostIPURL.ReadOnly = true;
             }
@@ -400,19 +400,19 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
             foreach (var icon in validationIcons)
             {
                 var point = icon.Location;
-                if (point.Y <= exchangeType.Location.Y)
+                if (point.Y <= office365CheckBox.Location.Y)
                 {
-                    icon.Location = new Point(icon.Location.X, exchangeType.Location.Y + exchangeType.Size.Height + 12);
+                    icon.Location = new Point(icon.Location.X, office365CheckBox.Location.Y + office365CheckBox.Size.Height + 12);
                 }
             }
             
             // The handlers are attached after Checked is set in the initializer, so the initial
             // value raises no reset. On each change, validation is reset before the hostname is
             // swapped.
-            exchangeType.CheckedChanged += ResetValidationStatus;
-            exchangeType.CheckedChanged += ExchangeTypeReset;
+            office365CheckBox.CheckedChanged += ResetValidationStatus;
+            office365CheckBox.CheckedChanged += ExchangeTypeReset;
             panel.Controls.Add(exchangeLabel);
-            panel.Controls.Add(exchangeType);
+            panel.Controls.Add(office365CheckBox);
         }
     }
 }

@@ -427,7 +427,7 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
             var username = this.txtDBServerUsername.Text;
             var password = this.txtDBServerPassword.Text;
 
-            var defaultDbSettings = this.GetDefaultDbSettingsForStage((DatabasePanels)this.ActiveStage.Name.GetEnumValue(DatabasePanels.UnknownPanel));
+            var defaultDbSettings = this.GetDefaultDbSettingsForStage(this.ActiveStage.Name.GetEnumValue(DatabasePanels.UnknownPanel));
 
             // A blank database name or instance is filled from the main database defaults and
             // written back to its field, so the values tested are the ones shown.
@@ -642,15 +642,15 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
 
         private void DatabaseConnectivitySettings_Load(object sender, EventArgs e)
         {
-            var provider = this.DefaultDbSettings;
-            switch (provider.DbProvider)
+            var dbSettings = this.DefaultDbSettings;
+            switch (dbSettings.DbProvider)
             {
                 case DbProvider.MySql:
                     // The cue shows the port used when the field is left blank.
-                    this.txtDBServerPort.Cue = $"{"leave blank if default"} (:{provider.ServerPort})";
+                    this.txtDBServerPort.Cue = $"{"leave blank if default"} (:{dbSettings.ServerPort})";
                     break;
                 case DbProvider.MsSql:
-                    this.txtDBServerPort.Cue = $"{"leave blank if default"} (:{provider.ServerPort})";
+                    this.txtDBServerPort.Cue = $"{"leave blank if default"} (:{dbSettings.ServerPort})";
                     // The Windows sign-in option appears only for MsSql, and only when the config
                     // value is true (default false).
                     var isDisplayWindowsAuth = this._configManager.GetConfigValue<bool>("van.configUtility.db.windowsAuth.display", false);

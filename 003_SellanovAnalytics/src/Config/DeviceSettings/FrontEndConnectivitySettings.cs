@@ -64,9 +64,9 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
                         {
                             // A reverse lookup is tried for a readable host name. If it returns no
                             // name or throws, the raw IP address is used instead.
-                            IPHostEntry autodiscoverdServerHostEntry = Dns.GetHostEntry(ipAddress);
+                            IPHostEntry autodiscoveredHostEntry = Dns.GetHostEntry(ipAddress);
 
-                            txtHostname.Text = string.IsNullOrEmpty(autodiscoverdServerHostEntry.HostName) ? ipAddress.ToString() : autodiscoverdServerHostEntry.HostName;
+                            txtHostname.Text = string.IsNullOrEmpty(autodiscoveredHostEntry.HostName) ? ipAddress.ToString() : autodiscoveredHostEntry.HostName;
                         }
                         catch (SocketException ex)
                         {
@@ -93,9 +93,7 @@ namespace Sellano.vAnalytics.Config.DeviceSettings
 
         public override void PreserveCurrentStageData()
         {
-            int currentStage = CurrentStage;
-
-            switch (currentStage)
+            switch (CurrentStage)
             {
                 // InitStages adds only the front-end panel, so stage 0 is the only stage with data
                 // to store.
