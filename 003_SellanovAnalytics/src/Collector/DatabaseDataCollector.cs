@@ -942,7 +942,7 @@ namespace Sellano.vAnalytics.Collector
                     return;
                 }
 
-                string tables;
+                string progress;
                 long startTimeMilliSec;
                 var startTime = _pollStartDate;
                 bool dbIsUtc = IsUtcColumn(tableName, dateColumnName);
@@ -951,8 +951,8 @@ namespace Sellano.vAnalytics.Collector
                 {
                     if (_metadata.ContainsKey(tableName) && !string.IsNullOrEmpty(_metadata[tableName]))
                     {
-                        tables = _metadata[tableName];
-                        startTimeMilliSec = Convert.ToInt64(tables);
+                        progress = _metadata[tableName];
+                        startTimeMilliSec = Convert.ToInt64(progress);
                         // Stored progress is UTC ticks divided by 10,000, i.e. whole milliseconds
                         // counted from DateTime.MinValue, not a Unix epoch. Ticks 123,456,789 are
                         // stored as 12,345 and read back as 123,450,000, so anything under a
@@ -975,14 +975,14 @@ namespace Sellano.vAnalytics.Collector
                         // With no stored progress, the start date itself is written back in
                         // milliseconds, so it becomes this table's point after a batch that
                         // returns no rows.
-                        tables = (startTime.Ticks/TicksPerMillisecond).ToString();
+                        progress = (startTime.Ticks/TicksPerMillisecond).ToString();
                     }
                 }
                 catch (Exception exc)
                 {
                     Logger.Warn(exc, "Error in extracting start DateTime for table {0}", tableName);
                     startTime = _pollStartDate;
-                    tables = (startTime.Ticks/TicksPerMillisecond).ToString();
+                    progress = (startTime.Ticks/TicksPerMillisecond).ToString();
                 }
 
                 if (_remainingDeltaRows > 0)
@@ -1006,7 +1006,7 @@ namespace Sellano.vAnalytics.Collector
                             // it was while the rows are still written.
                             startTime = Convert.ToDateTime(deltaDataTable.Rows[addedRows - 1][dateColumnName]);
                             var startTimeUtc = dbIsUtc ? DateTime.SpecifyKind(startTime, DateTimeKind.Utc) : TimeZoneInfo.ConvertTimeToUtc(startTime, _dbTimeZone);
-                            tables = (startTimeUtc.Ticks/TicksPerMillisecond).ToString();
+                            progress = (startTimeUtc.Ticks/TicksPerMillisecond).ToString();
                         }
                         catch (Exception exc)
                         {
@@ -1016,7 +1016,7 @@ namespace Sellano.vAnalytics.Collector
                     AppendTableDataToXmlDoc(writer, deltaDataTable);
                     _remainingDeltaRows = Math.Max(_remainingDeltaRows - addedRows, 0);
                 }
-                _metadata[tableName] = tables;
+                _metadata[tableName] = progress;
                 _pollTableSuccess = true;
             }
             catch (Exception exc)
@@ -1202,8 +1202,8 @@ namespace Sellano.vAnalytics.Collector
                     return;
                 }
 
-                string tables;
-                long startTime;
+                string progress;
+                long startTimeMilliSec;
                 var startDateTime = _pollStartDate;
                 // A table marked utcTable always counts as UTC here. The per-column list is not
                 // consulted, because the alias is not a real table column.
@@ -1213,9 +1213,9 @@ namespace Sellano.vAnalytics.Collector
                 {
                     if (_metadata.ContainsKey(tableName) && !string.IsNullOrEmpty(_metadata[tableName]))
                     {
-                        tables = _metadata[tableName];
-                        startTime = Convert.ToInt64(tables);
-                        startDateTime = new DateTime(startTime * TicksPerMillisecond);
+                        progress = _metadata[tableName];
+                        startTimeMilliSec = Convert.ToInt64(progress);
+                        startDateTime = new DateTime(startTimeMilliSec * TicksPerMillisecond);
                         if (resultIsUtc)
                         {
                             startDateTime = DateTime.SpecifyKind(startDateTime, DateTimeKind.Utc);
@@ -1231,14 +1231,14 @@ namespace Sellano.vAnalytics.Collector
                         Logger.Warn("Unable to derive delta timestamp metadata for table key {0} for system {1} #{2}",
                         tableName, System.name, System.id);
                         startDateTime = _pollStartDate;
-                        tables = (startDateTime.Ticks/TicksPerMillisecond).ToString();
+                        progress = (startDateTime.Ticks/TicksPerMillisecond).ToString();
                     }
                 }
                 catch (Exception exc)
                 {
                     Logger.Warn(exc, "Error in extracting start DateTime for table {0}", tableName);
                     startDateTime = _pollStartDate;
-                    tables = (startDateTime.Ticks/TicksPerMillisecond).ToString();
+                    progress = (startDateTime.Ticks/TicksPerMillisecond).ToString();
                 }
 
                 if (_remainingDeltaRows > 0)
@@ -1252,7 +1252,7 @@ namespace Sellano.vAnalytics.Collector
                         {
                             startDateTime = Convert.ToDateTime(deltaDataTable.Rows[addedRows-1][dateColumnAlias]);
                             var startDateTimeUtc = resultIsUtc ? DateTime.SpecifyKind(startDateTime, DateTimeKind.Utc) : TimeZoneInfo.ConvertTimeToUtc(startDateTime, _dbTimeZone);
-                            tables = (startDateTimeUtc.Ticks/TicksPerMillisecond).ToString();
+                            progress = (startDateTimeUtc.Ticks/TicksPerMillisecond).ToString();
                         }
                         catch (Exception exc)
                         {
@@ -1272,7 +1272,7 @@ namespace Sellano.vAnalytics.Collector
                     AppendTableDataToXmlDoc(writer, deltaDataTable);
                     _remainingDeltaRows = Math.Max(_remainingDeltaRows - addedRows, 0);
                 }
-                _metadata[tableName] = tables;
+                _metadata[tableName] = progress;
                 _pollTableSuccess = true;
             }
             catch (Exception exc)
@@ -1401,9 +1401,9 @@ namespace Sellano.vAnalytics.Collector
                                 else
                                 {
                                     // Converts the database's wall-clock time to UTC, so the value
-                                    // written is UTC even though the variable is called localDate.
-                                    DateTime localDate = TimeZoneInfo.ConvertTimeToUtc(parsedDate, _dbTimeZone);
-                                    val = localDate.ToString("o");
+                                    // written is UTC.
+                                    DateTime utcDate = TimeZoneInfo.ConvertTimeToUtc(parsedDate, _dbTimeZone);
+                                    val = utcDate.ToString("o");
                                 }
                             }
                         }

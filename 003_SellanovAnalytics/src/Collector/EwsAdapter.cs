@@ -400,7 +400,7 @@ namespace Sellano.vAnalytics.Collector
         RoomId = queryResourceId,
         Name = entry.Subject ?? "",
         Description = (entry.Body != null) ? entry.Body.Text : null,
-        Status = ((string)(entry.IsCancelled ? "Cancelled" : "Scheduled")),
+        Status = entry.IsCancelled ? "Cancelled" : "Scheduled",
         ModifiedTime = entry.LastModifiedTime,
         Start = entry.Start,
         End = entry.End,

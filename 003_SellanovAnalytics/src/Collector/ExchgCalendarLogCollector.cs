@@ -356,8 +356,8 @@ namespace Sellano.vAnalytics.Collector
                         {
                             foreach (KeyValuePair<string, PollingResource> pair in _pollingResources)
                             {
-                                var seconds = (now - pair.Value.StartTime).TotalMinutes;
-                                msg += string.Format(" {0} for {1} minutes;", pair.Key, seconds);
+                                var minutes = (now - pair.Value.StartTime).TotalMinutes;
+                                msg += string.Format(" {0} for {1} minutes;", pair.Key, minutes);
                             }
                         }
                         Logger.Debug(msg);

@@ -311,12 +311,12 @@ namespace Sellano.vAnalytics.Collector
             else
                 startTimeToRequest = lastTimeMark.AddDays(_dateRange);
 
-            var query3 = now - startTimeToRequest;
+            var endAge = now - startTimeToRequest;
 
             // Clamps the end to now minus the margin; a negative span, where the end lies past
             // now, lands here too. Example with defaults: a mark 100 days old gives an end 10 days
             // ago; a mark 50 days old gives an end 40 days ahead, clamped to 24 hours ago.
-            if (query3.TotalHours < _timeMarkMargin)
+            if (endAge.TotalHours < _timeMarkMargin)
                 startTimeToRequest = now.AddHours(-_timeMarkMargin);
 
             var timeMarkStart = WebexDateString(lastTimeMark);

@@ -34,10 +34,10 @@ namespace Sellano.vAnalytics.Collector
 
     internal ZoomCdrLogCollector(ViSystem system) : base(system)
     {
-      var apiCoolDownMs = system.GetConfig("van.zoom.apiOveruseDelay.ms", 5000);
-      var apiThrottlingDelayMs = system.GetConfig("van.zoom.apiThrottlingDelay.ms", 100);
-      var apiPageSize = system.GetConfig("van.zoom.apiPageSize", 100);
-      var apiLogInfoIntervalMinutes = system.GetConfig("van.zoom.apiLogInfoInterval.minutes", 30);
+      var apiCoolDownMs = system.GetConfig("van.zoom.apiOveruseDelay.ms", ZoomAdapter.DefaultApiOveruseDelayMs);
+      var apiThrottlingDelayMs = system.GetConfig("van.zoom.apiThrottlingDelay.ms", ZoomAdapter.DefaultApiThrottlingDelayMs);
+      var apiPageSize = system.GetConfig("van.zoom.apiPageSize", ZoomAdapter.DefaultApiPageSize);
+      var apiLogInfoIntervalMinutes = system.GetConfig("van.zoom.apiLogInfoInterval.minutes", ZoomAdapter.DefaultApiLogInfoIntervalMinutes);
 
       _zoomAdapter = ZoomAdapter.GetZoomAdapter(Url, system.username, system.password);
       _zoomAdapter.ApiOveruseDelayMs = apiCoolDownMs;
@@ -235,9 +235,9 @@ namespace Sellano.vAnalytics.Collector
           // records it. Otherwise the same empty window would be queried on every poll.
           _metadata[docTypeName] = MetadataValueFromDateTime(targetedTill);
 
-          var emptyResult = ZoomAdapter.SerializeToXml(new ZoomGetMeetingsListResponse(), "result");
-          var emptyResultResult = UploadDocument($"{System.name}:meetings", StringDataUtil.ComposeData(_metadata), emptyResult);
-          if (!emptyResultResult)
+          var emptyPayload = ZoomAdapter.SerializeToXml(new ZoomGetMeetingsListResponse(), "result");
+          var emptyUploaded = UploadDocument($"{System.name}:meetings", StringDataUtil.ComposeData(_metadata), emptyPayload);
+          if (!emptyUploaded)
           {
             Logger.Warn("Something went wrong during uploading of empty Zoom meetings document. Aborting upload.");
             return false;
@@ -344,9 +344,9 @@ namespace Sellano.vAnalytics.Collector
         {
           _metadata[docTypeName] = MetadataValueFromDateTime(targetedTill);
 
-          var emptyResult = ZoomAdapter.SerializeToXml(new ZoomGetWebinarsListResponse(), "result");
-          var emptyResultResult = UploadDocument($"{System.name}:webinars", StringDataUtil.ComposeData(_metadata), emptyResult);
-          if (!emptyResultResult)
+          var emptyPayload = ZoomAdapter.SerializeToXml(new ZoomGetWebinarsListResponse(), "result");
+          var emptyUploaded = UploadDocument($"{System.name}:webinars", StringDataUtil.ComposeData(_metadata), emptyPayload);
+          if (!emptyUploaded)
           {
             Logger.Warn("Something went wrong during uploading of empty Zoom webinars document. Aborting upload.");
             return false;
@@ -467,9 +467,9 @@ namespace Sellano.vAnalytics.Collector
       {
         if (_metadata.ContainsKey(key) && !String.IsNullOrEmpty(_metadata[key]))
         {
-          var epoch = _metadata[key];
-          var epochMS = Convert.ToInt64(epoch);
-          return DateTime.SpecifyKind(new DateTime(epochMS * TimeSpan.TicksPerMillisecond), DateTimeKind.Utc);
+          var storedValue = _metadata[key];
+          var milliseconds = Convert.ToInt64(storedValue);
+          return DateTime.SpecifyKind(new DateTime(milliseconds * TimeSpan.TicksPerMillisecond), DateTimeKind.Utc);
         }
 
         Logger.Warn("Unable to derive delta timestamp metadata for key {0} for Zoom system {1} #{2}", key, System.name, System.id);

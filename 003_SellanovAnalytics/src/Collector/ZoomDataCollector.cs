@@ -29,7 +29,7 @@ namespace Sellano.vAnalytics.Collector
         {
             // Defaults are 3 retries and a 5000 ms overuse delay when no config value is set.
             var numRetries = system.GetConfig("van.zoom.apiRetries", 3);
-            var apiOveruseDelay = system.GetConfig("van.zoom.apiOveruseDelay.ms", 5000);
+            var apiOveruseDelay = system.GetConfig("van.zoom.apiOveruseDelay.ms", ZoomAdapter.DefaultApiOveruseDelayMs);
             _zoomAdapter = new ZoomAdapter(Url, system.username, system.password)
             {
                 ApiOveruseDelayMs = apiOveruseDelay, EnablePersistentApi = true, NumApiRetries = numRetries
@@ -310,13 +310,13 @@ namespace Sellano.vAnalytics.Collector
                 if (_metadata.ContainsKey(key) && !string.IsNullOrEmpty(_metadata[key]))
                 {
                     var timestamp = _metadata[key];
-                    var ticks = Convert.ToInt64(timestamp);
+                    var milliseconds = Convert.ToInt64(timestamp);
 
                     // The stored value is milliseconds since DateTime.MinValue, so it is scaled
                     // back by 10,000 ticks per millisecond. For example, "1000" becomes 10,000,000
                     // ticks, which is one second. A negative or oversized value makes the DateTime
                     // constructor throw, and the catch below turns that into a full-history fetch.
-                    return DateTime.SpecifyKind(new DateTime(ticks * 10000),
+                    return DateTime.SpecifyKind(new DateTime(milliseconds * TimeSpan.TicksPerMillisecond),
                         DateTimeKind.Utc);
                 }
 
@@ -339,7 +339,7 @@ namespace Sellano.vAnalytics.Collector
         {
             // Writes milliseconds, the inverse of MetadataTimeForKey. Ticks below one millisecond
             // are dropped, so 15,000 ticks is stored as "1".
-            return (dt.Ticks / 10000).ToString();
+            return (dt.Ticks / TimeSpan.TicksPerMillisecond).ToString();
         }
     }
 }

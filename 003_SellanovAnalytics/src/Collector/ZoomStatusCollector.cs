@@ -17,10 +17,10 @@ namespace Sellano.vAnalytics.Collector
 
     internal ZoomStatusCollector(ViSystem system): base(system)
     {
-      var apiCoolDownMs = system.GetConfig("van.zoom.apiOveruseDelay.ms", 5000);
-      var apiThrottlingDelayMs = system.GetConfig("van.zoom.apiThrottlingDelay.ms", 100);
-      var apiPageSize = system.GetConfig("van.zoom.apiPageSize", 100);
-      var apiLogInfoIntervalMinutes = system.GetConfig("van.zoom.apiLogInfoInterval.minutes", 30);
+      var apiCoolDownMs = system.GetConfig("van.zoom.apiOveruseDelay.ms", ZoomAdapter.DefaultApiOveruseDelayMs);
+      var apiThrottlingDelayMs = system.GetConfig("van.zoom.apiThrottlingDelay.ms", ZoomAdapter.DefaultApiThrottlingDelayMs);
+      var apiPageSize = system.GetConfig("van.zoom.apiPageSize", ZoomAdapter.DefaultApiPageSize);
+      var apiLogInfoIntervalMinutes = system.GetConfig("van.zoom.apiLogInfoInterval.minutes", ZoomAdapter.DefaultApiLogInfoIntervalMinutes);
 
       _zoomAdapter = ZoomAdapter.GetZoomAdapter(Url, system.username, system.password);
       _zoomAdapter.ApiOveruseDelayMs = apiCoolDownMs;

@@ -62,16 +62,16 @@ namespace Sellano.vAnalytics.RealTime
             var connectionPrefix = protocol.Equals("HTTP") ? "http://" : "https://";
             var apiAddress = connectionPrefix + system.host.Trim('/');
 
-            var apiOveruseDelay = system.GetConfig("van.zoom.apiOveruseDelay.ms", 5000);
-            var apiThrottlingDelay = system.GetConfig("van.zoom.apiThrottlingDelay.ms", 100);
-            var apiPageSize = system.GetConfig("van.zoom.apiPageSize", 100);
-            var logApiPageInfoRetry = system.GetConfig("van.zoom.apiLogInfoInterval.minutes", 30);
+            var apiOveruseDelay = system.GetConfig("van.zoom.apiOveruseDelay.ms", ZoomAdapter.DefaultApiOveruseDelayMs);
+            var apiThrottlingDelay = system.GetConfig("van.zoom.apiThrottlingDelay.ms", ZoomAdapter.DefaultApiThrottlingDelayMs);
+            var apiPageSize = system.GetConfig("van.zoom.apiPageSize", ZoomAdapter.DefaultApiPageSize);
+            var apiLogInfoIntervalMinutes = system.GetConfig("van.zoom.apiLogInfoInterval.minutes", ZoomAdapter.DefaultApiLogInfoIntervalMinutes);
 
             _zoomAdapter = ZoomAdapter.GetZoomAdapter(apiAddress, system.username, system.password);
             _zoomAdapter.ApiOveruseDelayMs = apiOveruseDelay;
             _zoomAdapter.ApiThrottlingDelayMs = apiThrottlingDelay;
             _zoomAdapter.ApiPageSize = apiPageSize;
-            _zoomAdapter.ApiLogInfoIntervalMinutes = logApiPageInfoRetry;
+            _zoomAdapter.ApiLogInfoIntervalMinutes = apiLogInfoIntervalMinutes;
 
             var crcPortLimitValue = connectionInfo.ContainsKey(ConnInfoCrcPortLimit) ? connectionInfo[ConnInfoCrcPortLimit] : "100";
             try

@@ -112,7 +112,7 @@ namespace Sellano.vAnalytics.Collector.Exchange
             {
                 // Truncates toward zero, so 89.9 minutes gives 89, and it is negative when End is
                 // before Start.
-                return (int)((TimeSpan)(End - Start)).TotalMinutes;
+                return (int)(End - Start).TotalMinutes;
             }
         }
 
