@@ -73,10 +73,10 @@ namespace Sellano.vAnalytics.Collector
             string serializedMetadata = StringDataUtil.ComposeData(metadata);
 
             UploadDocument("AppsData", serializedMetadata, xmlData);
-            var xl = xmlData.Length;
+
             // A response over 100000 characters is taken as a sign that more data may be waiting,
             // so Poll fetches another batch.
-            return xl > 100000;
+            return xmlData.Length > 100000;
         }
 
         [Obsolete("Replaced by direct HTTP Post")]

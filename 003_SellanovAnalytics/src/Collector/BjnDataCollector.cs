@@ -176,12 +176,12 @@ namespace Sellano.vAnalytics.Collector
         public List<XmlNode> GetUserData()
         {
             int pageSize = _apiLimit;
-            var userDictionary = GetUsersList(1, pageSize);
+            var userIds = GetUsersList(1, pageSize);
 
             // Check if the users are returned from the API
-            if (userDictionary.Any())
+            if (userIds.Any())
             {
-                var userAccDetailsList = GetUserAccountDetails(userDictionary);
+                var userAccDetailsList = GetUserAccountDetails(userIds);
                 return userAccDetailsList;
             }
 
@@ -320,12 +320,12 @@ namespace Sellano.vAnalytics.Collector
         public List<XmlNode> GetMeetingHistory(DateTime start, DateTime end)
         {
             // Get the meetings list
-            var meetingsDictionary = GetMeetingsList("past", start, end, 0, _apiLimit);
+            var meetingIds = GetMeetingsList("past", start, end, 0, _apiLimit);
 
             // Check if the meetings are returned from the API
-            if (meetingsDictionary.Any())
+            if (meetingIds.Any())
             {
-                var meetingDetails = GetMeetingDetails("past", meetingsDictionary);
+                var meetingDetails = GetMeetingDetails("past", meetingIds);
                 return meetingDetails;
             }
 
@@ -753,8 +753,8 @@ namespace Sellano.vAnalytics.Collector
                     // the latest endTime of this window. The value is overwritten for each window
                     // that has meetings, so after the loop it holds the mark from the last such
                     // window.
-                    var meetings = meetingDetails[0];
-                    MetaDataTimeMark = XPathUtil.GetString(meetings.CreateNavigator(), "/meeting/endTime");
+                    var latestMeeting = meetingDetails[0];
+                    MetaDataTimeMark = XPathUtil.GetString(latestMeeting.CreateNavigator(), "/meeting/endTime");
                     Logger.Debug("Found {0} meetings for the time interval from {1} to {2}", meetingDetails.Count, start, end);
 
                     totalCount += meetingDetails.Count;

@@ -47,10 +47,10 @@ namespace Sellano.vAnalytics.Collector
                         return new TestConnectionStatus(false, errorDetails);
                     }
 
-                    var errorDetails2 = new TestConnectionError(
+                    var apiCallError = new TestConnectionError(
                         Remote.LastFaultString,
                         TestConnectionStatus.ErrorCode.ApiCallError);
-                    return new TestConnectionStatus(false, errorDetails2);
+                    return new TestConnectionStatus(false, apiCallError);
                 }
 
                 // These run only after a successful verify. Both catch their own errors, so a

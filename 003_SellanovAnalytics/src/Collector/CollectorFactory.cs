@@ -80,15 +80,15 @@ namespace Sellano.vAnalytics.Collector
             try
             {
                 // load custom system info modules
-                string homeDir = Assembly.GetExecutingAssembly().Location;
-                string path = Path.GetDirectoryName(homeDir);
-                string build = Path.Combine(path, assemblyName + ".dll");
-                Logger.Trace("Looking for assembly file: {0}", build);
-                Assembly assembly = Assembly.LoadFrom(build);
-                Logger.Debug("Assembly found: {0}", build);
+                string assemblyLocation = Assembly.GetExecutingAssembly().Location;
+                string assemblyDirectory = Path.GetDirectoryName(assemblyLocation);
+                string assemblyPath = Path.Combine(assemblyDirectory, assemblyName + ".dll");
+                Logger.Trace("Looking for assembly file: {0}", assemblyPath);
+                Assembly assembly = Assembly.LoadFrom(assemblyPath);
+                Logger.Debug("Assembly found: {0}", assemblyPath);
 
                 var foundCollectors = FindCollectors(assembly);
-                Logger.Debug("{0} collectors found in {1}", foundCollectors.Count, build);
+                Logger.Debug("{0} collectors found in {1}", foundCollectors.Count, assemblyPath);
 
                 // collectors found for a system type replace any existing collectors of that system type
                 foreach (string systemType in foundCollectors.Select(r => r.SystemType).Distinct())
@@ -268,8 +268,7 @@ namespace Sellano.vAnalytics.Collector
         /// </summary>
         private static ViSystem ApiSystemFromCombinedSystem(ViSystem system)
         {
-            ViSystem copy = new ViSystem(system);
-            return copy;
+            return new ViSystem(system);
         }
 
         /// <summary>

@@ -350,7 +350,7 @@ namespace Sellano.vAnalytics.Collector
 			{
 				if (system.pollEnabled)
 				{
-					Exception exMessage = null;
+					Exception testException = null;
 					// Preset so that a test that throws still reaches the failure branch with
 					// Status false.
 					var result = new TestConnectionStatus();
@@ -362,13 +362,13 @@ namespace Sellano.vAnalytics.Collector
 					catch (Exception ex)
 					{
 						result.Status = false;
-						exMessage = ex;
+						testException = ex;
 					}
 
 					if (!result.Status)
 					{
-						Logger.Error(exMessage, "Failed to validate system {0} #{1}", system.name, system.id);
-						errors[errorIndex] = string.Join(", ", result.ErrorMessages) + (exMessage != null ? "; ex: " + exMessage.Message : "");
+						Logger.Error(testException, "Failed to validate system {0} #{1}", system.name, system.id);
+						errors[errorIndex] = string.Join(", ", result.ErrorMessages) + (testException != null ? "; ex: " + testException.Message : "");
 						++errorIndex;
 					}
 				}
@@ -580,13 +580,13 @@ namespace Sellano.vAnalytics.Collector
 			{
 				// Iterates a copy because items are removed inside the loop. Removing from the
 				// list being enumerated would throw InvalidOperationException.
-				foreach (RealTimeCollector collectorEntry in _rtCollectors.ToList())
+				foreach (RealTimeCollector rtCollector in _rtCollectors.ToList())
 				{
-					if (collectorEntry.System.id == sysId)
+					if (rtCollector.System.id == sysId)
 					{
-						collectorEntry.Dispose();
-						_rtCollectors.Remove(collectorEntry);
-						Logger.Info("Removed real time polling for {0} #{1}", collectorEntry.System.name, collectorEntry.System.id);
+						rtCollector.Dispose();
+						_rtCollectors.Remove(rtCollector);
+						Logger.Info("Removed real time polling for {0} #{1}", rtCollector.System.name, rtCollector.System.id);
 					}
 				}
 			}
@@ -598,14 +598,14 @@ namespace Sellano.vAnalytics.Collector
 			{
 				// Enumerating the live list is fine here because the list is only cleared after
 				// the loop.
-				foreach (RealTimeCollector collectorEntry in _rtCollectors)
+				foreach (RealTimeCollector rtCollector in _rtCollectors)
 				{
 					object ctx = ServerLoggingTarget.CurrentContext;
 					try
 					{
-						ServerLoggingTarget.CurrentContext = collectorEntry.System.id;
-						Logger.Info("Removed real time polling for {0} #{1}", collectorEntry.System.name, collectorEntry.System.id);
-						collectorEntry.Dispose();
+						ServerLoggingTarget.CurrentContext = rtCollector.System.id;
+						Logger.Info("Removed real time polling for {0} #{1}", rtCollector.System.name, rtCollector.System.id);
+						rtCollector.Dispose();
 					}
 					finally
 					{
@@ -817,13 +817,13 @@ namespace Sellano.vAnalytics.Collector
 				{
 					if (RealTimePollEnabled)
 					{
-						foreach (RealTimeCollector collectorEntry in _rtCollectors)
+						foreach (RealTimeCollector rtCollector in _rtCollectors)
 						{
-							if (!collectorEntry.IsQueuedOrPolling)
+							if (!rtCollector.IsQueuedOrPolling)
 							{
 								Interlocked.Increment(ref _pollingCounter);
-								collectorEntry.IsQueuedOrPolling = true;
-								ThreadPool.QueueUserWorkItem(PooledRealTimePoll, collectorEntry);
+								rtCollector.IsQueuedOrPolling = true;
+								ThreadPool.QueueUserWorkItem(PooledRealTimePoll, rtCollector);
 							}
 						}
 						// Polls still running for collectors removed since they were queued also

@@ -781,8 +781,8 @@ namespace Sellano.vAnalytics.Collector
 
         private IEnumerable<string> GetCallManagerNodes()
         {
-            XmlDocument xDoc2 = InvokeApiMethod(AxlApiHelper.Method.executeSQLQuery, String.Format(ExecuteSqlQueryBody, "CallManager"));
-            var cmNodeIds = XPathUtil.GetChildNodeValues(xDoc2.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "fkprocessnode");
+            XmlDocument callManagerRows = InvokeApiMethod(AxlApiHelper.Method.executeSQLQuery, String.Format(ExecuteSqlQueryBody, "CallManager"));
+            var cmNodeIds = XPathUtil.GetChildNodeValues(callManagerRows.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "fkprocessnode");
             return cmNodeIds;
 
         }
@@ -796,9 +796,9 @@ namespace Sellano.vAnalytics.Collector
                 // Ids and names are appended in the same row order, so index i in both lists
                 // refers to the same node. The names list is a field that GetProcessNodeAndConfig
                 // reads afterwards.
-                XmlDocument xDoc3 = InvokeApiMethod(AxlApiHelper.Method.executeSQLQuery, String.Format(ExecuteSqlQueryWithConditionBody, "ProcessNode", "pkid", cmNodeId.Replace("'", "''")));
-                var procNodeList = XPathUtil.GetChildNodeValues(xDoc3.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "pkid");
-                var procNodeNames = XPathUtil.GetChildNodeValues(xDoc3.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "name");
+                XmlDocument processNodeRows = InvokeApiMethod(AxlApiHelper.Method.executeSQLQuery, String.Format(ExecuteSqlQueryWithConditionBody, "ProcessNode", "pkid", cmNodeId.Replace("'", "''")));
+                var procNodeList = XPathUtil.GetChildNodeValues(processNodeRows.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "pkid");
+                var procNodeNames = XPathUtil.GetChildNodeValues(processNodeRows.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "name");
                 totalProcNodeList.AddRange(procNodeList);
                 _processNodeNames.AddRange(procNodeNames);
             }
@@ -828,14 +828,14 @@ namespace Sellano.vAnalytics.Collector
             {
                 List<string> paramNameList = new List<string>();
                 List<string> paramValueList = new List<string>();
-                XmlDocument xDoc4 = InvokeApiMethod(AxlApiHelper.Method.executeSQLQuery, String.Format(ExecuteSqlQueryWithConditionBody, "processConfig", "fkprocessnode", procNodeId.Replace("'", "''")));
-                IEnumerable<string> paramNames = XPathUtil.GetChildNodeValues(xDoc4.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "paramname");
-                IEnumerable<string> paramValues = XPathUtil.GetChildNodeValues(xDoc4.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "paramvalue");
+                XmlDocument processConfigRows = InvokeApiMethod(AxlApiHelper.Method.executeSQLQuery, String.Format(ExecuteSqlQueryWithConditionBody, "processConfig", "fkprocessnode", procNodeId.Replace("'", "''")));
+                IEnumerable<string> paramNames = XPathUtil.GetChildNodeValues(processConfigRows.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "paramname");
+                IEnumerable<string> paramValues = XPathUtil.GetChildNodeValues(processConfigRows.CreateNavigator(), AxlApiHelper.GetResponseNodePath(AxlApiHelper.Method.executeSQLQuery, "/row"), "paramvalue");
 
                 paramNameList.AddRange(paramNames);
                 paramValueList.AddRange(paramValues);
 
-                var nodeName = nodeIdAndIpAddMap[procNodeId];
+                var nodeAddress = nodeIdAndIpAddMap[procNodeId];
                 // A supported flag absent from processConfig is recorded as "F", so a missing flag
                 // is reported as False.
                 foreach (string supportedFlag in _supportedFlags)
@@ -850,7 +850,7 @@ namespace Sellano.vAnalytics.Collector
                 var nameAndValueList = new object[] { paramNameList, paramValueList };
                 // Keyed by resolved address, so two nodes resolving to the same address make Add
                 // throw.
-                keyPairValues.Add(nodeName, nameAndValueList);
+                keyPairValues.Add(nodeAddress, nameAndValueList);
             }
 
             return keyPairValues;
@@ -882,8 +882,8 @@ namespace Sellano.vAnalytics.Collector
                             {
                                 // Only the exact value "F" counts as false; any other value,
                                 // including an empty one, is reported as TRUE.
-                                String conconfigVal = paramNameList[i] + ":" + (paramValueList[i] == "F" ? "FALSE" : "TRUE") + "; ";
-                                concatConfigVals += conconfigVal;
+                                String flagSetting = paramNameList[i] + ":" + (paramValueList[i] == "F" ? "FALSE" : "TRUE") + "; ";
+                                concatConfigVals += flagSetting;
                                 if (paramValueList[i] == "F")
                                 {
                                     // Lines accumulate across all nodes, one per false flag, in
@@ -1201,9 +1201,9 @@ namespace Sellano.vAnalytics.Collector
                             throw new Exception("Unknown API response with a message: " + message);
                         }
                     }
-                    XPathNavigator nav2 = xdoc.CreateNavigator().SelectSingleNode("Envelope/Body/Fault");
-                    string faultCode = XPathUtil.GetString(nav2, "faultcode");
-                    string errorMessage = XPathUtil.GetString(nav2, "faultstring");
+                    XPathNavigator faultNav = xdoc.CreateNavigator().SelectSingleNode("Envelope/Body/Fault");
+                    string faultCode = XPathUtil.GetString(faultNav, "faultcode");
+                    string errorMessage = XPathUtil.GetString(faultNav, "faultstring");
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
                         Logger.Error("API call failed with fault code: {0} and error: {1}", faultCode, errorMessage);

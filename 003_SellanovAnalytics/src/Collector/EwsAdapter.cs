@@ -138,7 +138,7 @@ namespace Sellano.vAnalytics.Collector
         return null;
       }
 
-      var exchangeRoomLists = new List<ExchangeRoom>();
+      var exchangeRooms = new List<ExchangeRoom>();
       var uniqueRooms = new List<ExchangeRoom>();
       var nestedLists = new List<EmailAddress>();
       // Addresses are split on commas without trimming, so any spaces around a comma stay part of
@@ -188,13 +188,13 @@ namespace Sellano.vAnalytics.Collector
 
           foreach (var room in noGroupMembers)
           {
-            exchangeRoomLists.Add(Translate(room));
+            exchangeRooms.Add(Translate(room));
           }
 
           // Deduplication keeps the first room per exact address string. It runs only after a list
           // has been fully processed, so rooms from a list that fails partway appear only if a
           // later list succeeds.
-          uniqueRooms = exchangeRoomLists.GroupBy(i => i.EmailAddress).Select(g => g.First()).ToList();
+          uniqueRooms = exchangeRooms.GroupBy(i => i.EmailAddress).Select(g => g.First()).ToList();
           
         }
         catch (Exception e)
@@ -358,18 +358,19 @@ namespace Sellano.vAnalytics.Collector
       var propertySet = new PropertySet(BasePropertySet.IdOnly);
       propertySet.Add(prGlobalObjId);
       apt.Load(propertySet);
-      object ical = null;
-      apt.TryGetProperty(prGlobalObjId, out ical);
+      object globalObjectId = null;
+      apt.TryGetProperty(prGlobalObjId, out globalObjectId);
 
       CalendarFolder calendarFolder = CalendarFolder.Bind(impService, new FolderId(WellKnownFolderName.Calendar, organizer));
 
       // A binary property is compared through its Base64 form. If the room's copy lacks the
-      // property, ical stays null and this call throws, which marks the organizer as failed.
-      var filterForget = new SearchFilter.IsEqualTo(prGlobalObjId, Convert.ToBase64String((Byte[])ical));
+      // property, globalObjectId stays null and this call throws, which marks the organizer as
+      // failed.
+      var globalObjectIdFilter = new SearchFilter.IsEqualTo(prGlobalObjId, Convert.ToBase64String((Byte[])globalObjectId));
       // Only the first matching item is fetched.
       ItemView itemView = new ItemView(1);
 
-      var findResult = calendarFolder.FindItems(filterForget, itemView);
+      var findResult = calendarFolder.FindItems(globalObjectIdFilter, itemView);
       if (findResult.Items.Count == 0)
       {
         Logger.Warn("Result returned 0 appointments from organizer '{0}'s calendar.", organizer);

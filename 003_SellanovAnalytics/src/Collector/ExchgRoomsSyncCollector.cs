@@ -87,15 +87,15 @@ namespace Sellano.vAnalytics.Collector
                 var start = DateTime.Now;
 
                 List<ExchangeRoom> exchangeRoomList = _adapter.GetRoomListFromExchange();
-                var end = (DateTime.Now - start).TotalSeconds;
+                var elapsedSeconds = (DateTime.Now - start).TotalSeconds;
                 if (exchangeRoomList == null)
                 {
-                    Logger.Error("Failed to retrieve rooms from Exchange infrastructure {0}. Time required : {1} seconds.", this.System.name, end.ToString("N1"));
+                    Logger.Error("Failed to retrieve rooms from Exchange infrastructure {0}. Time required : {1} seconds.", this.System.name, elapsedSeconds.ToString("N1"));
                     return true;
                 }
                 var count = exchangeRoomList.Count;
                 _currentSnapshot = ToJson(exchangeRoomList);
-                Logger.Debug("Fetched {0} rooms from exchange, in {1} seconds.", count, end.ToString("N1"));
+                Logger.Debug("Fetched {0} rooms from exchange, in {1} seconds.", count, elapsedSeconds.ToString("N1"));
                 // An empty list is never synced and leaves the previous snapshot unchanged.
                 if (count != 0)
                 {
@@ -134,8 +134,8 @@ namespace Sellano.vAnalytics.Collector
             var sw = new StringWriter();
             // Null properties are left out. Snapshots still compare in list order, so a reordered
             // list counts as a change.
-            var jsonWriter = new JsonSerializer() { NullValueHandling = NullValueHandling.Ignore };
-            jsonWriter.Serialize(sw, obj);
+            var serializer = new JsonSerializer() { NullValueHandling = NullValueHandling.Ignore };
+            serializer.Serialize(sw, obj);
             return sw.ToString();
         }
     }

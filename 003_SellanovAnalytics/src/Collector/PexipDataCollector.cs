@@ -197,10 +197,10 @@ namespace Sellano.vAnalytics.Collector
                     using (var input = new StringReader(xmlResponse.InnerXml))
                     {
                         var xPathDoc = new XPathDocument(input);
-                        var stream = xPathDoc.CreateNavigator();
+                        var navigator = xPathDoc.CreateNavigator();
 
                         // Catch the next url for query
-                        nextUrl = XPathUtil.GetString(stream, String.Format(@"{0}{1}", metaPath, @"/next"));
+                        nextUrl = XPathUtil.GetString(navigator, String.Format(@"{0}{1}", metaPath, @"/next"));
                     }
 
                     // Only process rows inside the objects path

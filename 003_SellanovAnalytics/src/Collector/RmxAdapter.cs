@@ -84,13 +84,13 @@ namespace Sellano.vAnalytics.Collector {
         /// CheckResponse.
         /// </summary>
         private string GetState() {
-            string loginMessage =
+            string stateRequest =
                 $@"<TRANS_MCU>{_commonParam}
   <ACTION>
     <GET_STATE/>
   </ACTION>
 </TRANS_MCU>";
-            string response = SubmitXml(loginMessage);
+            string response = SubmitXml(stateRequest);
             CheckResponse(response, "0,7000");
             return response;
         }

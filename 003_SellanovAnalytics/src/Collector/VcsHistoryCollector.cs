@@ -75,7 +75,7 @@ namespace Sellano.vAnalytics.Collector
             // before metadata is uploaded again.
             CleanMetadata();
 
-            var xpath = GetXpath("/Status/SystemUnit");
+            var systemUnitXml = GetXpath("/Status/SystemUnit");
             var xmlHistory = GetXmlFile(XmlHistory);
             // Full history mode sends the whole file, and the stored time marks stay unchanged.
             if (_uploadFullHistory)
@@ -86,7 +86,7 @@ namespace Sellano.vAnalytics.Collector
 
             // The offset is LocalTime minus SystemTime. For example, LocalTime 14:00 and
             // SystemTime 12:00 give +02:00.
-            var timeOffset = UtcTimeOffset(XPathUtil.Load(xpath));
+            var timeOffset = UtcTimeOffset(XPathUtil.Load(systemUnitXml));
             if (!timeOffset.HasValue)
             {
                 // Without an offset no entry can be converted, so the whole file goes up under an
@@ -198,17 +198,17 @@ namespace Sellano.vAnalytics.Collector
                 dataDoc.AppendChild(dataRoot);
 
                 // Records the offset used, as TimeSpan text such as "02:00:00".
-                var attr = dataDoc.CreateAttribute("utcOffset");
-                attr.Value = utcOffset.ToString();
-                dataRoot.Attributes.Append(attr);
+                var dataOffsetAttribute = dataDoc.CreateAttribute("utcOffset");
+                dataOffsetAttribute.Value = utcOffset.ToString();
+                dataRoot.Attributes.Append(dataOffsetAttribute);
 
                 var errorDoc = new XmlDocument();
                 var errorRoot = errorDoc.CreateElement(subRootName);
                 errorDoc.AppendChild(errorRoot);
 
-                var attr2 = errorDoc.CreateAttribute("utcOffset");
-                attr2.Value = utcOffset.ToString();
-                errorRoot.Attributes.Append(attr2);
+                var errorOffsetAttribute = errorDoc.CreateAttribute("utcOffset");
+                errorOffsetAttribute.Value = utcOffset.ToString();
+                errorRoot.Attributes.Append(errorOffsetAttribute);
 
                 var relTimes = historyNav.Select(xpath);
                 var timemark = UtcMetadataTimeMark(key, utcOffset);

@@ -33,8 +33,8 @@ namespace Sellano.vAnalytics.Collector
             var configExpressway = (this.System.type == "VCSX") ? true : false;
             try
             {
-                var xpath = GetXpath("/Status/SystemUnit/Software/Configuration/Expressway");
-                var statusNav = XPathUtil.Load(xpath);
+                var expresswayXml = GetXpath("/Status/SystemUnit/Software/Configuration/Expressway");
+                var statusNav = XPathUtil.Load(expresswayXml);
                 var config = XPathUtil.GetString(statusNav, "/Status/SystemUnit/Software/Configuration/Expressway");
                 // check whether its type is really what it claimed to be
                 if (configExpressway.ToString().Equals(config, StringComparison.InvariantCultureIgnoreCase))

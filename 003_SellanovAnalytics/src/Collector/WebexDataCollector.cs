@@ -477,10 +477,10 @@ namespace Sellano.vAnalytics.Collector
         public string ListMeetingUsageHistory()
         {
             bool done;
-            var beginTime = WebexCommands.StartTimeRange[0].ToString();
-            var endTime = WebexCommands.StartTimeRange[1].ToString();
+            var beginTime = WebexCommands.StartTimeRange[0];
+            var endTime = WebexCommands.StartTimeRange[1];
 
-            var resp =
+            var request =
                 @"<bodyContent xsi:type='java:com.webex.service.binding.history.LstmeetingusageHistory'>
             <endTimeScope><sessionEndTimeStart>" +
                 beginTime + "</sessionEndTimeStart><sessionEndTimeEnd>" + endTime +
@@ -491,7 +491,7 @@ namespace Sellano.vAnalytics.Collector
             </bodyContent>";
             Console.WriteLine("Query for meetings between: " + beginTime + " and " + endTime);
             var writer = new ZipDocumentWriter("MeetingUsage");
-            var response = PollInPages(writer, resp, 1000, 1000, out done);
+            var response = PollInPages(writer, request, 1000, 1000, out done);
 
             if (response != null)
             foreach (var node in response.ChildNodes)
@@ -525,9 +525,9 @@ namespace Sellano.vAnalytics.Collector
         public string ListEventSessionHistory()
         {
             bool done;
-            var beginTime = WebexCommands.StartTimeRange[0].ToString();
+            var beginTime = WebexCommands.StartTimeRange[0];
 
-            var endTime = WebexCommands.StartTimeRange[1].ToString();
+            var endTime = WebexCommands.StartTimeRange[1];
 
             var command =
                 string.Format(@"<bodyContent xsi:type=
@@ -576,9 +576,9 @@ namespace Sellano.vAnalytics.Collector
         public string ListSupportSessionHistory()
         {
             bool done;
-            var beginTime = WebexCommands.StartTimeRange[0].ToString();
+            var beginTime = WebexCommands.StartTimeRange[0];
 
-            var endTime = WebexCommands.StartTimeRange[1].ToString();
+            var endTime = WebexCommands.StartTimeRange[1];
 
             var command =
                 string.Format(@"<bodyContent xsi:type='java:com.webex.service.binding.history.LstsupportsessionHistory'>
@@ -617,9 +617,9 @@ namespace Sellano.vAnalytics.Collector
         public string ListTrainingSessionHistory()
         {
             bool done;
-            var beginTime = WebexCommands.StartTimeRange[0].ToString();
+            var beginTime = WebexCommands.StartTimeRange[0];
 
-            var endTime = WebexCommands.StartTimeRange[1].ToString();
+            var endTime = WebexCommands.StartTimeRange[1];
 
             var command =
                 string.Format(@"<bodyContent xsi:type=
@@ -697,7 +697,7 @@ namespace Sellano.vAnalytics.Collector
         public string ListMeetingUsageHistoryByInterval(DateTime beginTime, DateTime endTime)
         {
             bool done;
-            var resp = string.Format(@"<bodyContent xsi:type='java:com.webex.service.binding.history.LstmeetingusageHistory'>
+            var request = string.Format(@"<bodyContent xsi:type='java:com.webex.service.binding.history.LstmeetingusageHistory'>
             <endTimeScope><sessionEndTimeStart>{0}</sessionEndTimeStart><sessionEndTimeEnd>{1}</sessionEndTimeEnd></endTimeScope>
             <listControl><serv:startFrom>{2}</serv:startFrom><serv:maximumNum>{3}</serv:maximumNum><serv:listMethod>AND</serv:listMethod></listControl>
             <order><!--orderBy>CONFNAME</orderBy--><orderBy>STARTTIME</orderBy><orderAD>ASC</orderAD></order>
@@ -706,7 +706,7 @@ namespace Sellano.vAnalytics.Collector
             Console.WriteLine("Query for meetings between: " + beginTime + " and " + endTime);
             var writer = new ZipDocumentWriter("MeetingUsage");
 
-            var response = PollInPages(writer, resp, 1000, 100, out done);
+            var response = PollInPages(writer, request, 1000, 100, out done);
             if (endTime <= DateTime.Now)
                 if (response != null)
                 {
@@ -743,9 +743,9 @@ namespace Sellano.vAnalytics.Collector
 
         public string ListMeetingAttendee(string meetingKey)
         {
-            const string resp =
+            const string request =
                 "<bodyContent\r\n            xsi:type='java:com.webex.service.binding.attendee.LstMeetingAttendee'> <meetingKey>{0}</meetingKey>\r\n        </bodyContent>";
-            var command = string.Format(resp, meetingKey, "{0}");
+            var command = string.Format(request, meetingKey, "{0}");
 
             // Returns the raw reply without a status check or retry.
             var responseRawXML = GetApiResponse(command);
@@ -754,32 +754,32 @@ namespace Sellano.vAnalytics.Collector
 
         public string ListMeetingAttendee()
         {
-            const string resp =
+            const string request =
                 "<bodyContent\r\n            xsi:type='java:com.webex.service.binding.attendee.LstMeetingAttendee'> <meetingKey>623137123</meetingKey>\r\n        </bodyContent>";
 
 
-            var responseRawXML = GetApiResponse(resp);
+            var responseRawXML = GetApiResponse(request);
             return responseRawXML;
         }
 
         //ListAllSession
         public string ListOpenSessions()
         {
-            const string resp =
+            const string request =
                 @"<bodyContent xsi:type=""java:com.webex.service.binding.ep.LstOpenSession""><serviceType>EventCenter</serviceType><serviceType>MeetingCenter</serviceType><serviceType>TrainingCenter</serviceType><serviceType>SupportCenter</serviceType></bodyContent>";
 
             // Returns the raw reply without a status check or retry.
-            var responseRawXML = GetApiResponse(resp);
+            var responseRawXML = GetApiResponse(request);
             return responseRawXML;
         }
 
         //ListSummaryEvents
         public string ListSummaryEvent()
         {
-            const string resp =
+            const string request =
                 "<bodyContent xsi:type=\"java:com.webex.service.binding.event.LstsummaryEvent\"><listControl><startFrom>{0}</startFrom><maximumNum>{1}</maximumNum><listMethod>OR</listMethod></listControl><order><orderBy>HOSTWEBEXID</orderBy><orderAD>ASC</orderAD><orderBy>EVENTNAME</orderBy><orderAD>ASC</orderAD><orderBy>STARTTIME</orderBy><orderAD>ASC</orderAD></order><dateScope><startDateStart>03/10/2014 00:00:00</startDateStart></dateScope></bodyContent>";
 
-            var command = string.Format(resp, "0", "50");
+            var command = string.Format(request, "0", "50");
 
             var responseRawXML = GetApiResponse(command);
             return responseRawXML;
@@ -789,10 +789,10 @@ namespace Sellano.vAnalytics.Collector
         //ListAllSessions
         public string ListSummarySession()
         {
-            const string resp =
+            const string request =
                 @"<bodyContent xsi:type=""java:com.webex.service.binding.ep.LstsummarySession""><listControl><startFrom>1</startFrom><maximumNum>50</maximumNum><listMethod>OR</listMethod></listControl><order><orderBy>HOSTWEBEXID</orderBy><orderAD>ASC</orderAD><orderBy>CONFNAME</orderBy><orderAD>ASC</orderAD><orderBy>STARTTIME</orderBy><orderAD>ASC</orderAD></order><serviceTypes><serviceType>EventCenter</serviceType><serviceType>MeetingCenter</serviceType><serviceType>TrainingCenter</serviceType></serviceTypes><invited>true</invited></bodyContent>";
 
-            var responseRawXML = GetApiResponse(resp);
+            var responseRawXML = GetApiResponse(request);
             return responseRawXML;
         }
 

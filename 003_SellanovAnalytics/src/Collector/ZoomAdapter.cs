@@ -316,14 +316,14 @@ namespace Sellano.vAnalytics.Collector
                     throw new ZoomApiPagingTimeoutException(timeoutExceededMessage, Environment.StackTrace);
                 }
 
-                ZoomGetWebinarsListResponse meetingsPage = GetWebinarsList(pollFrom, to, meetingType, pollPageNumber);
+                ZoomGetWebinarsListResponse webinarsPage = GetWebinarsList(pollFrom, to, meetingType, pollPageNumber);
                 requestStopwatch.Restart();
-                pollPageCount = meetingsPage.PageCount;
-                List<ZoomDetailedWebinar> shallowWebinars = meetingsPage.Webinars.ToList();
+                pollPageCount = webinarsPage.PageCount;
+                List<ZoomDetailedWebinar> shallowWebinars = webinarsPage.Webinars.ToList();
 
                 if (result == null)
                 {
-                    result = meetingsPage;
+                    result = webinarsPage;
                     result.Webinars.Clear();
                 }
                 else
@@ -528,9 +528,9 @@ namespace Sellano.vAnalytics.Collector
 
             for (int i = pageNumber + 1; i <= pageCount; ++i)
             {
-                ZoomGetWebinarsListResponse meetingsPage = GetWebinarsList(from, to, meetingType, i);
-                AppendWebinarsToResult(ref result, meetingsPage.Webinars, from, to, meetingType, detailed);
-                pageCount = meetingsPage.PageCount;
+                ZoomGetWebinarsListResponse webinarsPage = GetWebinarsList(from, to, meetingType, i);
+                AppendWebinarsToResult(ref result, webinarsPage.Webinars, from, to, meetingType, detailed);
+                pageCount = webinarsPage.PageCount;
             }
 
             return result;
@@ -567,8 +567,8 @@ namespace Sellano.vAnalytics.Collector
 
                 try
                 {
-                    ZoomGetWebinarDetailResponse mtgDetailResult = GetWebinarDetail(w.Uuid, meetingType);
-                    result.Webinars.Add(mtgDetailResult.WebinarDetails);
+                    ZoomGetWebinarDetailResponse webinarDetailResult = GetWebinarDetail(w.Uuid, meetingType);
+                    result.Webinars.Add(webinarDetailResult.WebinarDetails);
                 }
                 catch (Exception ex)
                 {
@@ -619,8 +619,8 @@ namespace Sellano.vAnalytics.Collector
 
                 try
                 {
-                    ZoomGetZoomRoomDetailResponse mtgDetailResult = GetZoomRoomDetail(z.Id, from, to);
-                    result.ZoomRooms.Add(mtgDetailResult.ZoomRoomDetails);
+                    ZoomGetZoomRoomDetailResponse roomDetailResult = GetZoomRoomDetail(z.Id, from, to);
+                    result.ZoomRooms.Add(roomDetailResult.ZoomRoomDetails);
                 }
                 catch (Exception ex)
                 {
@@ -661,8 +661,8 @@ namespace Sellano.vAnalytics.Collector
 
                 try
                 {
-                    ZoomGetUserDetailResponse mtgDetailResult = GetUserDetail(u.Id);
-                    result.Users.Add(mtgDetailResult.UserDetails);
+                    ZoomGetUserDetailResponse userDetailResult = GetUserDetail(u.Id);
+                    result.Users.Add(userDetailResult.UserDetails);
                 }
                 catch (Exception ex)
                 {
