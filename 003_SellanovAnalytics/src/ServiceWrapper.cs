@@ -132,8 +132,8 @@ namespace Sellano.vAnalytics
                 R2Config.ApplyProxySettings();
 
                 PwdCipher cipher = CipherFactory.Create("SimpleCipher", R2Config.ServerUsername);
-                string cipherUsername = cipher.Encrypt(R2Config.ServerPassword);
-                Session = Vas.login(R2Config.ServerUsername, cipherUsername, info);
+                string encryptedPassword = cipher.Encrypt(R2Config.ServerPassword);
+                Session = Vas.login(R2Config.ServerUsername, encryptedPassword, info);
                 // The server returns the session id encrypted with the same cipher, so it is
                 // decrypted before any later call uses it.
                 Session.sessionId = cipher.Decrypt(Session.sessionId);

@@ -9,7 +9,7 @@ namespace Sellano.vAnalytics.RealTime
 {
     internal class AcanoAdapter
     {
-        private const int TryLimit = 1000;
+        private const int PageSize = 1000;
 
         /// <summary>
         ///     It's a video and audio stream.
@@ -365,14 +365,14 @@ namespace Sellano.vAnalytics.RealTime
         public int PagedQuery(string queryPath, Func<XPathNavigator, int> callBack)
         {
             var nFetched = 0;
-            var limit = TryLimit;
+            var limit = PageSize;
             var nTries = 0;
             var done = false;
 
             while (!done)
             {
-                // Pages are requested by offset, which is the running count of entries handled so
-                // far, with TryLimit as the page size.
+                // Pages of PageSize entries are requested by offset, which is the running count of
+                // entries handled so far.
                 var resp = Query(queryPath + "?limit=" + limit + "&offset=" + nFetched);
                 var query = resp.GoTo("/*");
                 // total comes from the root element's total attribute; if it is missing or not a

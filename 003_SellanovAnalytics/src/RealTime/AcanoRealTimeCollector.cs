@@ -800,12 +800,12 @@ namespace Sellano.vAnalytics.RealTime
                 Type != other.Type)
                 return false;
             var myChannels = getChannelArray();
-            var ositeChannels = other.getChannelArray();
+            var otherChannels = other.getChannelArray();
             for (var i = 0; i < myChannels.Length; ++i)
             {
                 // Only channels present on this side are compared, so a.Similiar(b) can differ
                 // from b.Similiar(a).
-                if (myChannels[i] != null && !myChannels[i].Similiar(ositeChannels[i]))
+                if (myChannels[i] != null && !myChannels[i].Similiar(otherChannels[i]))
                     return false;
             }
             return true;

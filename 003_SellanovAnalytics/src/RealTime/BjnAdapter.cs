@@ -153,8 +153,7 @@ namespace Sellano.vAnalytics.RealTime
         {
             string apiMethod = $"{EnterpriseUrl}/{_enterpriseId}/indigo/meetings/live/{ meetingUuid }/endpoints?app_name={ _appName }_{_enterpriseId }&";
             string apiResponse = SendApiRequest(CommandCenterApiUrl, apiMethod);
-            var test = JToken.Parse(apiResponse);
-            return test;
+            return JToken.Parse(apiResponse);
         }
 
 

@@ -90,7 +90,7 @@ namespace Sellano.vAnalytics.RealTime
 						}
 						else
 						{
-							// Remove finished or expired vmrs bug 227581
+							// Remove finished or expired vmrs
 							var toRemove = new HashSet<string>();
 							foreach (var pair in _vmrs)
 							{
@@ -124,7 +124,7 @@ namespace Sellano.vAnalytics.RealTime
 								else
 								{
 									Vmr oldVmr = _vmrs[uuId];
-									// bug 231471 sending over 2M of delta. only send if there is change
+									// sending over 2M of delta. only send if there is change
 									if (!updatedVmr.Similiar(oldVmr))
 									{
 										foreach (var participant in updatedVmr.Participants)
@@ -216,7 +216,7 @@ namespace Sellano.vAnalytics.RealTime
 				if (_updatedVmrs.Count != 0)
 				{
 					// The payload holds the total meeting count but only the changed meetings.
-					var real_time_call = new ba<long, String, int, KeyValuePair<String, Vmr>[]>(this.System.id, "detail-delta", _vmrs.Count, _updatedVmrs.ToArray());
+					var real_time_call = new BjnDetailFrame<long, String, int, KeyValuePair<String, Vmr>[]>(this.System.id, "detail-delta", _vmrs.Count, _updatedVmrs.ToArray());
 					json = ToJson(real_time_call);
 					_vmrEnded = false;
 					_updatedVmrs = new Dictionary<string, Vmr>();
@@ -232,7 +232,7 @@ namespace Sellano.vAnalytics.RealTime
 			{
 				// A full snapshot makes any queued deltas redundant, so they are dropped along
 				// with the ended flag.
-				var real_time_call = new ba<long, String, int, Vmr[]>(this.System.id, "detail-key", _vmrs.Count(), _vmrs.Values.ToArray());
+				var real_time_call = new BjnDetailFrame<long, String, int, Vmr[]>(this.System.id, "detail-key", _vmrs.Count(), _vmrs.Values.ToArray());
 				json = ToJson(real_time_call);
 				_vmrEnded = false;
 				_updatedVmrs = new Dictionary<string, Vmr>();
@@ -263,7 +263,7 @@ namespace Sellano.vAnalytics.RealTime
 				{
 					Id = jsonSummary["meetingUUID"].ToString(),
 					Name = jsonSummary["title"].ToString(),
-					Alias = jsonSummary["meetingId"].ToString(), // Bug 226584
+					Alias = jsonSummary["meetingId"].ToString(),
 					StartTime = DateTimeUtil.ConvertUnixTimeStamp(jsonSummary["startTime"].ToString())
 				};
 			foreach (var ch in jsonDetails.Children())

@@ -18,18 +18,18 @@ namespace Sellano.vAnalytics.RealTime
 		/// </summary>
 		public override IDictionary<string, object> GetRealTimeData()
 		{
-            var aumData = new Dictionary<string, object>();
+            var data = new Dictionary<string, object>();
 			string xml = Collector.Remote.DeviceQuery();
 			XPathNavigator nav = XPathUtil.Load(xml);
-            aumData["Serial"] = CodianRemote.GetApiResponseValue(nav, "serial", typeof(string));
-            aumData["ApiVersion"] = CodianRemote.GetApiResponseValue(nav, "apiVersion", typeof(string));
-            aumData["Model"] = CodianRemote.GetApiResponseValue(nav, "model", typeof(string));
-            aumData["SoftwareVersion"] = CodianRemote.GetApiResponseValue(nav, "softwareVersion", typeof(string));
-            aumData["BuildVersion"] = CodianRemote.GetApiResponseValue(nav, "buildVersion", typeof(string));
-            aumData["VideoPortLimit"] = CodianRemote.GetApiResponseValue(nav, "totalVideoPorts", typeof(int));
+            data["Serial"] = CodianRemote.GetApiResponseValue(nav, "serial", typeof(string));
+            data["ApiVersion"] = CodianRemote.GetApiResponseValue(nav, "apiVersion", typeof(string));
+            data["Model"] = CodianRemote.GetApiResponseValue(nav, "model", typeof(string));
+            data["SoftwareVersion"] = CodianRemote.GetApiResponseValue(nav, "softwareVersion", typeof(string));
+            data["BuildVersion"] = CodianRemote.GetApiResponseValue(nav, "buildVersion", typeof(string));
+            data["VideoPortLimit"] = CodianRemote.GetApiResponseValue(nav, "totalVideoPorts", typeof(int));
             var list = GetActiveParticipants();
-            CalculatePortUsageFromParticipantData(list, true, aumData);
-            return aumData;
+            CalculatePortUsageFromParticipantData(list, true, data);
+            return data;
 		}
 	}
 }

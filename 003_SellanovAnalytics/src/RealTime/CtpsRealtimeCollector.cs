@@ -656,8 +656,8 @@ namespace Sellano.vAnalytics.RealTime
             // so only whole half-hour zone offsets are removed and any clock drift stays in the
             // result. Example: device reports 10:29:58 while UTC is 08:00:01; the raw offset of
             // 8997 s rounds to 9000 s, giving 07:59:58 UTC.
-            var round30Seconds = (int)( Math.Round( offSet.TotalSeconds / 1800.0, MidpointRounding.AwayFromZero ) * 1800.0 );
-            offSet = new TimeSpan( 0, 0, round30Seconds );
+            var halfHourSecs = (int)( Math.Round( offSet.TotalSeconds / 1800.0, MidpointRounding.AwayFromZero ) * 1800.0 );
+            offSet = new TimeSpan( 0, 0, halfHourSecs );
             return  DateTime.SpecifyKind( systemTime - offSet, DateTimeKind.Utc );
         }
 
@@ -742,11 +742,11 @@ namespace Sellano.vAnalytics.RealTime
                             continue;
                         }
 
-                        foreach ( XPathNavigator youngin in SelectParticipantList( status ) )
+                        foreach ( XPathNavigator partNav in SelectParticipantList( status ) )
                         {
                             // Call states 0, 1 and 3, and a missing state, are skipped; every
                             // other state is tracked as an active call.
-                            var callState = (int?) GetApiParticipantValue( youngin, "callState", typeof(int) );
+                            var callState = (int?) GetApiParticipantValue( partNav, "callState", typeof(int) );
 
                             // seen guest passwords not required screen - type 3
                             if ( callState == null || callState == 0 || callState == 3 || callState == 1 )
@@ -755,21 +755,21 @@ namespace Sellano.vAnalytics.RealTime
                                 continue;
                             }
 
-                            var partId = (string) GetApiParticipantValue( youngin, "participantGUID", typeof(string) );
+                            var partId = (string) GetApiParticipantValue( partNav, "participantGUID", typeof(string) );
 
                             if ( string.IsNullOrEmpty( partId ) )
                             {
                                 continue;
                             }
 
-                            var callProtocol = (string) GetApiParticipantValue( youngin, "callProtocol", typeof(string) );
-                            var remoteAddr = (string) GetApiParticipantValue( youngin, "address", typeof(string) );
+                            var callProtocol = (string) GetApiParticipantValue( partNav, "callProtocol", typeof(string) );
+                            var remoteAddr = (string) GetApiParticipantValue( partNav, "address", typeof(string) );
                             var name = remoteAddr;
                             // callBandwidth is multiplied by 1000, e.g. 768 gives 768000; a
                             // missing value stays null. Flexible mode uses txBandwidth without
                             // scaling.
-                            var bitrate = (int?) GetApiParticipantValue( youngin, "callBandwidth", typeof(int) ) * 1000;
-                            var callDuration = (int?) GetApiParticipantValue( youngin, "callDuration", typeof(int) ); // in seconds
+                            var bitrate = (int?) GetApiParticipantValue( partNav, "callBandwidth", typeof(int) ) * 1000;
+                            var callDuration = (int?) GetApiParticipantValue( partNav, "callDuration", typeof(int) ); // in seconds
                             // Start is the device's current UTC time minus the call duration: at
                             // 12:00:00 with 90 seconds it is 11:58:30. A missing duration gives
                             // the current time. This is recomputed every poll, and the 5-second

@@ -220,10 +220,10 @@ namespace Sellano.vAnalytics.RealTime
             Logger.Trace("Refreshing call quality data for participant \"{0}\" in VMR \"{1}\", MCU system {2} #{3}",
                 part.Name, part.Parent.Name, System.name, System.id);
 
-            string face = Collector.Remote.ParticipantStatistics(part.Parent.Name,
+            string statisticsXml = Collector.Remote.ParticipantStatistics(part.Parent.Name,
                 part.InternalName, part.Protocol, part.Type);
 
-            XPathNavigator responseNav = XPathUtil.Load(face);
+            XPathNavigator responseNav = XPathUtil.Load(statisticsXml);
 
             try
             {

@@ -86,11 +86,11 @@ namespace Sellano.vAnalytics.RealTime
         public int CountParticipants()
         {
             // Only entries with an id are counted, because PagedQuery drops null results.
-            List<String> jparts = PagedQuery("/status/v1/participant/", CountParticipant);
+            List<String> jparts = PagedQuery("/status/v1/participant/", GetParticipantId);
             return jparts.Count;
         }
 
-        private static string CountParticipant(JToken jo)
+        private static string GetParticipantId(JToken jo)
         {
             return (string)jo["id"];
         }
@@ -224,7 +224,7 @@ namespace Sellano.vAnalytics.RealTime
 
             var hasAudio = false;
             var hasVideo = false;
-            var hasDoc = false;
+            var hasPres = false;
 
             // Stream types other than video, audio and presentation are ignored.
             foreach (var jnode in (JArray)joDetails["objects"])
@@ -240,16 +240,16 @@ namespace Sellano.vAnalytics.RealTime
                         ParseChannel(jnode, ref part.TxAudio, ref part.RxAudio, true, ref changed);
                         break;
                     case "presentation":
-                        hasDoc = true;
+                        hasPres = true;
                         ParseChannel(jnode, ref part.TxPresentation, ref part.RxPresentation, false, ref changed);
                         break;
                 }
             }
 
-            if (hadPres != hasDoc)
+            if (hadPres != hasPres)
             {
                 // A vanished stream type clears both its directions.
-                if (!hasDoc)
+                if (!hasPres)
                     part.TxPresentation = part.RxPresentation = null;
                 changed = true;
             }

@@ -449,10 +449,10 @@ namespace Sellano.vAnalytics.RealTime
             }
 
             // loop for updated participants
-            List<Vmr> vmr1;
+            List<Vmr> changedVmrs;
             lock (this)
             {
-                vmr1 = _changedVmr;
+                changedVmrs = _changedVmr;
                 _changedVmr = null;
             }
 
@@ -465,10 +465,10 @@ namespace Sellano.vAnalytics.RealTime
                 return;
             }
 
-            if (vmr1 != null && vmr1.Count > 0)
+            if (changedVmrs != null && changedVmrs.Count > 0)
             {
-                Logger.Trace("{0} VMR(s) updated due to updated participants for Pexip system {1} #{2}", vmr1.Count, System.name, System.id);
-                vmrsUpdated.UnionWith(vmr1);
+                Logger.Trace("{0} VMR(s) updated due to updated participants for Pexip system {1} #{2}", changedVmrs.Count, System.name, System.id);
+                vmrsUpdated.UnionWith(changedVmrs);
             }
 
             if (vmrsUpdated.Count <= 0)

@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
@@ -375,9 +374,9 @@ namespace Sellano.vAnalytics.RealTime
                     {
                         // An empty ConferenceId means a direct call; anything else is handled as a
                         // VMR.
-                        var isVmpData = string.IsNullOrEmpty(callDataPacket.ConnectionInfo.ConferenceId);
+                        var isDirectCallData = string.IsNullOrEmpty(callDataPacket.ConnectionInfo.ConferenceId);
 
-                        if (isVmpData)
+                        if (isDirectCallData)
                         {
                             Logger.Debug("Received data for Skype direct call id: {0} (conversation id: {1}). System: {2} #{3}", callDataPacket.ConnectionInfo.CallId, callDataPacket.ConnectionInfo.ConversationId, System.name, System.id);
                             var isAnyCallDropped = ProcessActiveCallDataPacket(callDataPacket);
@@ -499,7 +498,7 @@ namespace Sellano.vAnalytics.RealTime
         // Single type of the data packet is processed by the corresponding methods.
         private bool ProcessVmrDataPacket(MessageType callData)
         {
-            var isInviteReceived = false;
+            var isVmrEnded = false;
 
             var vmrId = callData.ConnectionInfo.ConferenceId;
             // A VMR first seen here is stored only when a StartOrUpdate item marks it dirty, so
@@ -548,7 +547,7 @@ namespace Sellano.vAnalytics.RealTime
                 {
                     // The OR keeps the result true once any Ended item has removed the VMR; the
                     // caller then sends a key frame.
-                    isInviteReceived = ProcessEndedTypeDataPacket(packetDataType as EndedType, currentVmr) || isInviteReceived;
+                    isVmrEnded = ProcessEndedTypeDataPacket(packetDataType as EndedType, currentVmr) || isVmrEnded;
                 }
                 else if (packetDataType is ErrorType)
                 {
@@ -573,7 +572,7 @@ namespace Sellano.vAnalytics.RealTime
             if (isDirtyVmr)
                 _allVmrs[vmrId] = currentVmr;
 
-            return isInviteReceived;
+            return isVmrEnded;
         }
 
         private void ProcessStartOrUpdateDataPacket(StartOrUpdateType startOrUpdateType, ItemsChoiceType1 specificPacketType,
@@ -881,7 +880,6 @@ namespace Sellano.vAnalytics.RealTime
         
         internal static string ToJson(object obj)
         {
-            var sb = new StringBuilder();
             var writer = new StringWriter();
             // Null members are left out of the JSON, so a channel that has been set to null is
             // simply absent from the uploaded frame.
@@ -890,8 +888,7 @@ namespace Sellano.vAnalytics.RealTime
                 NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore
             };
             serializer.Serialize(writer, obj);
-            sb.Append(writer.ToString());
-            return sb.ToString();
+            return writer.ToString();
         }
 
         private Channel GetChannel(Participant participant, ConnectionModalities channeltype, DataDirection dataDirection)
@@ -1291,10 +1288,10 @@ namespace Sellano.vAnalytics.RealTime
             }
             else if (type is StartOrUpdateType)
             {
-                var sbType = type as StartOrUpdateType;
-                contentChannelType = EnumUtil.GetEnumValue(sbType.Type, ConnectionModalities.data);
-                fromParticipantUri = sbType.From.URI;
-                toParticipantUri = sbType.To.URI;
+                var startOrUpdate = type as StartOrUpdateType;
+                contentChannelType = EnumUtil.GetEnumValue(startOrUpdate.Type, ConnectionModalities.data);
+                fromParticipantUri = startOrUpdate.From.URI;
+                toParticipantUri = startOrUpdate.To.URI;
             }
             else if (type is QualityType)
             {

@@ -68,8 +68,8 @@ namespace Sellano.vAnalytics.RealTime
 
         private XPathNavigator GetXpathData(string xpath)
         {
-            var filePath = _statusCollector.GetXpath(xpath);
-            return XPathUtil.Load(filePath);
+            var xml = _statusCollector.GetXpath(xpath);
+            return XPathUtil.Load(xml);
         }
 
         /// <summary>

@@ -750,7 +750,6 @@ namespace Sellano.vAnalytics.RealTime
         }
 
         /// <summary>
-        /// ZMR-7738
         /// In fact, this method uses call information to find out what a Zoom Room is currently busy with.
         /// Zoom user API is used in real-time when Zoom users are detected on the Zoom system to provide CQR data for such users. When a Zoom Room sign-in on the Zoom system, it is displayed as Zoom user.
         /// Therefore all CQR data for Zoom Room, that signed-in, is available via existing APIs on Zoom client applications. But there is an exception.

@@ -94,21 +94,21 @@ namespace Sellano.vAnalytics.Utils
             }
             // Holds whatever first-column value the provider returns, which need not be a row
             // count.
-            object rowsCount;
+            object scalarResult;
             switch (dbProvider)
             {
                 case DbProvider.MsSql:
-                    rowsCount = SqlUtil.ExecuteScalar(connectionString, sqlQuery);
+                    scalarResult = SqlUtil.ExecuteScalar(connectionString, sqlQuery);
                     break;
                 case DbProvider.MySql:
-                    rowsCount = MySqlUtil.ExecuteScalar(connectionString, sqlQuery);
+                    scalarResult = MySqlUtil.ExecuteScalar(connectionString, sqlQuery);
                     break;
                 default:
                     throw new NotSupportedException("The ExecuteScalar operation for specified DbProvider is not supported yet.");
             }
 
 
-            return rowsCount;
+            return scalarResult;
         }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace Sellano.vAnalytics.RealTime.Presence
                 {
                     var embeddedData = StringDataUtil.DecomposeData(ep.miscData);
 
-                    var isVidyoRoomEndpoint = false;
+                    var isZoomRoomEndpoint = false;
                     // A non-blank zoomRoomId or zoomRoomEmail makes this a room endpoint. It is
                     // indexed by those keys and is kept out of the address map and presence
                     // tracking.
@@ -114,7 +114,7 @@ namespace Sellano.vAnalytics.RealTime.Presence
                             lock(_zoomRoomsById)
                             {
                                 _zoomRoomsById[zoomRoomId] = ep;
-                                isVidyoRoomEndpoint = true;
+                                isZoomRoomEndpoint = true;
                             }
                         }
                     }
@@ -124,14 +124,14 @@ namespace Sellano.vAnalytics.RealTime.Presence
                             lock (_zoomRoomsByEmail)
                             {
                                 _zoomRoomsByEmail[zoomRoomEmail] = ep;
-                                isVidyoRoomEndpoint = true;
+                                isZoomRoomEndpoint = true;
                             }
                         }
                     }
 
                     // Only non-room endpoints get a stored state, address entries and an
                     // evaluation.
-                    if (!isVidyoRoomEndpoint) {
+                    if (!isZoomRoomEndpoint) {
                         var endpointId = ep.id;
                         lock (_endpoints)
                         {

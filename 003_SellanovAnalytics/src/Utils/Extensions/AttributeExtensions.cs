@@ -5,10 +5,10 @@ namespace Sellano.vAnalytics.Utils.Extensions {
     public static class AttributeExtensions {
         public static TValue GetAttributeValue<TAttribute, TValue>(this Type type, Func<TAttribute, TValue> valueSelector) where TAttribute : Attribute {
             // Takes the first matching attribute, including inherited ones.
-            TAttribute atttr = type.GetCustomAttributes(typeof(TAttribute), true).FirstOrDefault() as TAttribute;
+            TAttribute attribute = type.GetCustomAttributes(typeof(TAttribute), true).FirstOrDefault() as TAttribute;
 
-            if (atttr != null) {
-                return valueSelector.Invoke(atttr);
+            if (attribute != null) {
+                return valueSelector.Invoke(attribute);
             }
 
             // Without the attribute the selector is never called and default(TValue) is returned.

@@ -7,9 +7,9 @@ namespace Sellano.vAnalytics.RealTime
     /// "detail-delta"), the number of live meetings and the meetings themselves. Serialized to JSON
     /// under the same names as the Acano and Zoom detail frames of the same Vmr objects.
     /// </summary>
-    internal sealed class ba<TId, TType, TCallsNow, TVmrs>
+    internal sealed class BjnDetailFrame<TId, TType, TCallsNow, TVmrs>
     {
-        public ba(TId id, TType type, TCallsNow callsNow, TVmrs vmrs)
+        public BjnDetailFrame(TId id, TType type, TCallsNow callsNow, TVmrs vmrs)
         {
             Id = id;
             Type = type;
