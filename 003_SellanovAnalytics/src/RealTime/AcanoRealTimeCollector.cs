@@ -101,10 +101,9 @@ namespace Sellano.vAnalytics.RealTime
         {
             // Polling first keeps the TTL adjustment and the status counts in line with the
             // current set of legs.
-            var pc = PollCallLegs();
-            AdjustRefreshFrequency(pc.Count);
-            var sc = GetSystemStatusData(pc);
-            return sc;
+            var callLegs = PollCallLegs();
+            AdjustRefreshFrequency(callLegs.Count);
+            return GetSystemStatusData(callLegs);
         }
 
         /// <summary>

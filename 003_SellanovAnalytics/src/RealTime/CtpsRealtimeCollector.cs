@@ -1031,23 +1031,23 @@ namespace Sellano.vAnalytics.RealTime
                     // status is used only if its participant, call and conference ids all match
                     // the listing.
                     var callStatus = XPathUtil.Load( Collector.Remote.FlexCallStatus( callId ) );
-                    var partCall = (string) GetApiResponseValue( callStatus, "participantID", typeof(string) );
+                    var statusParticipantId = (string) GetApiResponseValue( callStatus, "participantID", typeof(string) );
 
-                    if ( !partId.Equals( partCall ) )
+                    if ( !partId.Equals( statusParticipantId ) )
                     {
                         continue;
                     }
 
-                    var callCall = (string) GetApiResponseValue( callStatus, "callID", typeof(string) );
+                    var statusCallId = (string) GetApiResponseValue( callStatus, "callID", typeof(string) );
 
-                    if ( !callId.Equals( callCall ) )
+                    if ( !callId.Equals( statusCallId ) )
                     {
                         continue;
                     }
 
-                    var vmrCall = (string) GetApiResponseValue( callStatus, "conferenceID", typeof(string) );   
+                    var statusVmrId = (string) GetApiResponseValue( callStatus, "conferenceID", typeof(string) );   
                     
-                    if ( !vmrId.Equals( vmrCall ) )
+                    if ( !vmrId.Equals( statusVmrId ) )
                     {
                         continue;
                     }

@@ -285,8 +285,7 @@ namespace Sellano.vAnalytics.RealTime
             DateTime utcDateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             DateTime localDateTime = utcDateTime.AddMilliseconds(milliseconds).ToLocalTime();
 
-            DateTimeOffset localTime = localDateTime;
-            return localTime;
+            return localDateTime;
         }
 
         private List<ActiveCall> ParseActiveCalls(string activeCallsXml)
@@ -314,8 +313,8 @@ namespace Sellano.vAnalytics.RealTime
                     var elementIp = e.XPathSelectElement(".//Field[@name='sourceDeviceInfo']/Record/Field[@name='iPAddress']");
                     var ip = (string) GetAtomValue(elementIp);
 
-                    var elements1 = e.XPathSelectElements(".//Field[@name='srcAddresses']//Item").ToList();
-                    call.SourceAlias = (string)GetAtomValue(elements1);
+                    var elementsSourceAddress = e.XPathSelectElements(".//Field[@name='srcAddresses']//Item").ToList();
+                    call.SourceAlias = (string)GetAtomValue(elementsSourceAddress);
                     // Falls back to the device IP when the call carries no source address item.
                     if (string.IsNullOrEmpty(call.SourceAlias))
                     {
@@ -329,8 +328,8 @@ namespace Sellano.vAnalytics.RealTime
                     var elementIpDest = e.XPathSelectElement(".//Field[@name='destinationDeviceInfo']/Record/Field[@name='iPAddress']");
                     var ipDest = (string)GetAtomValue(elementIpDest);
 
-                    var elements2 = e.XPathSelectElements(".//Field[@name='destAddresses']//Item").ToList();
-                    call.DestinationAlias = (string)GetAtomValue(elements2);
+                    var elementsDestAddress = e.XPathSelectElements(".//Field[@name='destAddresses']//Item").ToList();
+                    call.DestinationAlias = (string)GetAtomValue(elementsDestAddress);
                     if (string.IsNullOrEmpty(call.DestinationAlias))
                     {
                         call.DestinationAlias = ipDest;
@@ -338,10 +337,10 @@ namespace Sellano.vAnalytics.RealTime
                     call.DestinationAlias = TreatAddress(TreatAddress(call.DestinationAlias, "h323:"), "sip:");
 
                     //bitrate
-                    var elements3 = e.XPathSelectElements(".//Field[@name='requestedBitRate']").ToList();
+                    var elementsBitRate = e.XPathSelectElements(".//Field[@name='requestedBitRate']").ToList();
                     // A missing or unparseable rate gives 0, never null. For example, 768 becomes
                     // 768000.
-                    call.Bitrate = 1000*(int?)GetAtomValue(elements3, true);
+                    call.Bitrate = 1000*(int?)GetAtomValue(elementsBitRate, true);
 
                     var elementProtocol = e.XPathSelectElement(".//Enum[@className='com.polycom.shared.dto.h350.SignalingProtocol']");
                     // If the Enum element is present, it must carry a value attribute, or this
@@ -404,16 +403,16 @@ namespace Sellano.vAnalytics.RealTime
                     de.Id = (string)GetAtomValue(elementId);
 
                     //alias
-                    var elements1 = e.XPathSelectElements(".//Record[@recordType='SignalingAlias']//Field[@name='value']").ToList();
-                    de.Alias = (string)GetAtomValue(elements1);
+                    var elementsAlias = e.XPathSelectElements(".//Record[@recordType='SignalingAlias']//Field[@name='value']").ToList();
+                    de.Alias = (string)GetAtomValue(elementsAlias);
 
                     //ip
-                    var elements2 = e.XPathSelectElements(".//Field[@name='ipAddress']/List/Item").ToList();
-                    de.IpAddress = (string)GetAtomValue(elements2);
+                    var elementsIp = e.XPathSelectElements(".//Field[@name='ipAddress']/List/Item").ToList();
+                    de.IpAddress = (string)GetAtomValue(elementsIp);
 
                     //registrar
-                    var elements3 = e.XPathSelectElements(".//Field[@name='registrarAddress']").ToList();
-                    de.Registrar = (string)GetAtomValue(elements3);
+                    var elementsRegistrar = e.XPathSelectElements(".//Field[@name='registrarAddress']").ToList();
+                    de.Registrar = (string)GetAtomValue(elementsRegistrar);
 
                     //active calls
                     var elementCalls = e.XPathSelectElement(".//Field[@name='activeCallCount']");

@@ -115,31 +115,31 @@ namespace Sellano.vAnalytics.RealTime
             // Aliases returned by the adapter must be unique, because ToDictionary throws on a
             // duplicate.
             var lutAliasStatus = endpoints.ToDictionary(endpoint => endpoint.Alias, endpoint => endpoint.Status);
-            var lut = new Dictionary<string, PresenceStatus>();
+            var statusByAddress = new Dictionary<string, PresenceStatus>();
             // Every relevant address gets an entry, and one that matches no alias stays
             // NotAvailable. Each address scans all aliases because a match may be on the raw alias
             // or on its TreatAddress form, ignoring case.
-            foreach (var a in addresses)
+            foreach (var address in addresses)
             {
                 PresenceStatus status = PresenceStatus.NotAvailable;
-                foreach (var i in lutAliasStatus.Keys)
+                foreach (var alias in lutAliasStatus.Keys)
                 {
                     // Need to consider the case where Alias of an endpoint is "123@100.100.100.100" rather than "sip:123@100.100.100.100"
-                    var t1 = DmaAdapter.TreatAddress(DmaAdapter.TreatAddress(i, "h323:"), "sip:");
-                    if (a.Equals(i, StringComparison.CurrentCultureIgnoreCase)
-                        || a.Equals(t1, StringComparison.CurrentCultureIgnoreCase)
+                    var bareAlias = DmaAdapter.TreatAddress(DmaAdapter.TreatAddress(alias, "h323:"), "sip:");
+                    if (address.Equals(alias, StringComparison.CurrentCultureIgnoreCase)
+                        || address.Equals(bareAlias, StringComparison.CurrentCultureIgnoreCase)
                         )
                     {
-                        status = lutAliasStatus[i];
+                        status = lutAliasStatus[alias];
                         break;
                     }
                 }
-                lut[a] = status;
+                statusByAddress[address] = status;
             }
             // Compare before replacing _endpoints. On the first poll prev is null, so every
             // address is reported.
-            DoChangeDetection(lut, _endpoints);
-            _endpoints = lut;
+            DoChangeDetection(statusByAddress, _endpoints);
+            _endpoints = statusByAddress;
         }
 
 

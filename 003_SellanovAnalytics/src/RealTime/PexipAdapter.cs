@@ -375,9 +375,8 @@ namespace Sellano.vAnalytics.RealTime
             get
             {
                 // check cache first
-                var major = _majorVersionsCache.ContainsKey(_systemId) ? 
+                return _majorVersionsCache.ContainsKey(_systemId) ? 
                     _majorVersionsCache[_systemId] : _majorVersionsCache[_systemId] = GetMajorVersion();
-                return major;
             }
         }
 
@@ -422,8 +421,7 @@ namespace Sellano.vAnalytics.RealTime
 
             Logger.Trace("API call {0} response: {1}", queryPath, response);
 
-            JObject jo = JObject.Parse(response);
-            return jo;
+            return JObject.Parse(response);
         }
     }
 }

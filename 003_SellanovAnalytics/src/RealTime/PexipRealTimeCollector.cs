@@ -761,8 +761,7 @@ namespace Sellano.vAnalytics.RealTime
             {
                 // Only Id is hashed. This stays consistent with Equals, because equal locations
                 // always share an Id.
-                var hashCode = (Id != null ? Id.GetHashCode() : 0);
-                return hashCode;
+                return Id != null ? Id.GetHashCode() : 0;
             }
         }
     }

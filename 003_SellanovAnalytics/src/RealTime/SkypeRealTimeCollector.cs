@@ -449,13 +449,13 @@ namespace Sellano.vAnalytics.RealTime
 
         // Constructs actual active VMR data frame based on the messages received
         // from the Skype API.
-        private ActiveVmrsDetail ConstructActiveVmrsDetail(bool isAnyCallDropped)
+        private ActiveVmrsDetail ConstructActiveVmrsDetail(bool isAnyVmrDropped)
         {
             // A full key frame goes out once IntervalSendKeyFrame has passed since the last key
             // upload, or whenever something was dropped, so that removed entries disappear
             // downstream; otherwise only the changed VMRs are sent.
             if ((DateTime.Now - _timeVmrLastKeyFrameUpload >= IntervalSendKeyFrame) ||
-                isAnyCallDropped)
+                isAnyVmrDropped)
             {
                 // Key frames list only VMRs that have had a Start item, even though _allVmrs may
                 // hold more.
@@ -662,11 +662,11 @@ namespace Sellano.vAnalytics.RealTime
             }
             else if (endedType.Type == ConnectionModalities.video)
             {
-                var isAppSharing2 = endedType.From.URI.Contains("applicationsharing") ||
+                var isAppSharingPresent = endedType.From.URI.Contains("applicationsharing") ||
                                     endedType.To.URI.Contains("applicationsharing");
 
                 // filters app sharing messages that touch video
-                if (isAppSharing2)
+                if (isAppSharingPresent)
                     return false;
 
                 var currentParticipant = currentVmr.FindParticipant(participantId);

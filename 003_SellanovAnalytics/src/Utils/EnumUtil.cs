@@ -19,10 +19,10 @@ namespace Sellano.vAnalytics.Utils
                 throw new Exception("T must be an Enumeration type.");
             }
 
-            T var;
+            T parsed;
 
-            if (Enum.TryParse(str, true, out var))
-                return var;
+            if (Enum.TryParse(str, true, out parsed))
+                return parsed;
 
             return defaultValue;
         }

@@ -167,13 +167,13 @@ namespace Sellano.vAnalytics.RealTime.Presence
                                     // are re-evaluated when it changes.
                                     if (endpointIDs.Any(eId => eId != endpointId))
                                     {
-                                        var sb = "";
-                                        foreach (var endpointId2 in _endpointAddresses[alias])
+                                        var endpointNames = "";
+                                        foreach (var otherEndpointId in _endpointAddresses[alias])
                                         {
-                                            sb += string.Format("\"{0}\", ", _endpoints[endpointId2].name);
+                                            endpointNames += string.Format("\"{0}\", ", _endpoints[otherEndpointId].name);
                                         }
                                         Logger.Warn("CONFIG ERROR: Alias \"{0}\" is mapped to multiple endpoints: {1} and \"{2}\"",
-                                            alias, sb, ep.name);
+                                            alias, endpointNames, ep.name);
                                     }
                                 }
                                 if (!_endpointAddresses.ContainsKey(alias))

@@ -14,7 +14,7 @@ namespace Sellano.vAnalytics.Utils.Extensions
         public static List<object> ToDynamicList(this DataTable table)
         {
 
-            var dynamicDt = new List<object>();
+            var rows = new List<object>();
             foreach (DataRow row in table.Rows.OfType<DataRow>())
             {
                 IDictionary<string, object> dyn = new ExpandoObject();
@@ -22,10 +22,10 @@ namespace Sellano.vAnalytics.Utils.Extensions
                 {
                     dyn[column.ColumnName] = row[column];
                 }
-                dynamicDt.Add(dyn);
+                rows.Add(dyn);
             }
 
-            return dynamicDt;
+            return rows;
         }
 
         public static IList<Dictionary<string, object>> ToDictionaryList(this DataTable table)
