@@ -209,22 +209,7 @@ namespace Sellano.vAnalytics.RealTime
                         _allVmrs.Remove(meetingUuid);
                         foreach (var part in participant.Parent.Participants.ToList())
                         {
-                            lock (_participantCache)
-                            {
-                                _participantCache.RemoveEntry(part.Id);
-                            }
-
-                            if (_zoomRoomParticipants.ContainsKey(part.Name))
-                                lock (_zoomRoomParticipants)
-                                {
-                                    _zoomRoomParticipants.Remove(part.Name);
-                                }
-
-                            if (_zoomRoomMeetings.ContainsKey(part.Name))
-                                lock (_zoomRoomMeetings)
-                                {
-                                    _zoomRoomMeetings.Remove(part.Name);
-                                }
+                            ForgetParticipant(part);
                         }
                     }
                 }
@@ -560,22 +545,7 @@ namespace Sellano.vAnalytics.RealTime
                     foreach (var part in vmr.Participants.ToList())
                     {
                         Logger.Debug("Participant \"{0}\" remove detected from ended VMR \"{1}\", Zoom system {2} #{3}", part.Name, vmr.Name, System.name, System.id);
-                        lock (_participantCache)
-                        {
-                            _participantCache.RemoveEntry(part.Id);
-                        }
-
-                        if (_zoomRoomParticipants.ContainsKey(part.Name))
-                            lock (_zoomRoomParticipants)
-                            {
-                                _zoomRoomParticipants.Remove(part.Name);
-                            }
-
-                        if (_zoomRoomMeetings.ContainsKey(part.Name))
-                            lock (_zoomRoomMeetings)
-                            {
-                                _zoomRoomMeetings.Remove(part.Name);
-                            }
+                        ForgetParticipant(part);
                     }
                     _allVmrs.Remove(vmr.Id);
                 }
@@ -638,6 +608,29 @@ namespace Sellano.vAnalytics.RealTime
             }
 
             return droppedVmrs;
+        }
+
+        /// <summary>
+        /// Drops a participant of an ended meeting from the quality cache and the Zoom Room maps.
+        /// </summary>
+        private void ForgetParticipant(Participant part)
+        {
+            lock (_participantCache)
+            {
+                _participantCache.RemoveEntry(part.Id);
+            }
+
+            if (_zoomRoomParticipants.ContainsKey(part.Name))
+                lock (_zoomRoomParticipants)
+                {
+                    _zoomRoomParticipants.Remove(part.Name);
+                }
+
+            if (_zoomRoomMeetings.ContainsKey(part.Name))
+                lock (_zoomRoomMeetings)
+                {
+                    _zoomRoomMeetings.Remove(part.Name);
+                }
         }
 
         private bool UpdateVmr(ref Vmr vmr, string alias, string name, DateTime startTime)
