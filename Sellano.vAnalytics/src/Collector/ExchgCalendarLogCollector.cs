@@ -41,6 +41,7 @@ namespace Sellano.vAnalytics.Collector
         private readonly HashSet<string> _unpolledResources;
         private readonly Dictionary<string, PollingResource> _pollingResources;
         private DateTime _currentStartTimeParam;
+        private bool _queryExpired;
         private readonly int _batchSize = 100;
         private readonly string _fileName;
         private ResourceList _resourceList;
@@ -217,6 +218,10 @@ namespace Sellano.vAnalytics.Collector
                 // If this throws, nothing is uploaded and the time mark stays at the last uploaded
                 // window.
                 var meetings = QueryAndMergeParallel(list, start, endTimestamp);
+                // A window in which a room's query expired is neither written nor passed, so the
+                // next poll queries it again from its start.
+                if (_queryExpired)
+                    break;
                 if (meetings.Count > 0)
                 {
                     meetingCount += meetings.Count;
@@ -313,6 +318,7 @@ namespace Sellano.vAnalytics.Collector
 
             //Record the start time of the current polling request, so releases from stale requests are ignored
             _currentStartTimeParam = start;
+            _queryExpired = false;
 
             //Critical section 1: Initialize the unpolled resources list
             lock (_unpolledResources)
@@ -379,6 +385,7 @@ namespace Sellano.vAnalytics.Collector
                                 string resource = pair.Key;
                                 Logger.Debug("Expiration of thread polling resource {0} for interval {1} ~ {2}. Requesting cancellation...", resource, start, end);
                                 expired.Add(resource);
+                                _queryExpired = true;
                                 // Cancellation does not count toward _errorCount, because
                                 // QueryAndMergeSingle catches OperationCanceledException
                                 // separately.
