@@ -380,24 +380,26 @@ namespace Sellano.vAnalytics
                     Monitor.Wait(_dataTable, 6000);
                     return null; // we have to leave the lock scope
                 }
-            }
 
-            DataRow first = _dataTable.Rows [0];
-            var shallow = ShallowClone((Document)first [0]); //copies all the properties to be published except the body
-            try
-            {
-                // returns the body as translated from the Http Response Body during collection
-                // which was stored in local file at that time
-                shallow.zipBody = StreamUtil.LoadFile((String)first[1]);
-            }
-            catch (Exception ex)
-            {
-                // In this case, rows info remains in the index but the data file lost.
-                // This situation should not happen unless the file is removed by hand.
-                Logger.Error(ex, "Local storage corruption: data file lost: {0}", first[1]);
-            }
+                // The head row and its body file are read under the lock, so a Dequeue on another
+                // thread cannot remove them in between.
+                DataRow first = _dataTable.Rows [0];
+                var shallow = ShallowClone((Document)first [0]); //copies all the properties to be published except the body
+                try
+                {
+                    // returns the body as translated from the Http Response Body during collection
+                    // which was stored in local file at that time
+                    shallow.zipBody = StreamUtil.LoadFile((String)first[1]);
+                }
+                catch (Exception ex)
+                {
+                    // In this case, rows info remains in the index but the data file lost.
+                    // This situation should not happen unless the file is removed by hand.
+                    Logger.Error(ex, "Local storage corruption: data file lost: {0}", first[1]);
+                }
 
-            return shallow;
+                return shallow;
+            }
         }
 
         /// <summary>
