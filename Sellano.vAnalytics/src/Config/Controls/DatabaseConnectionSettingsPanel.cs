@@ -409,6 +409,10 @@ namespace Sellano.vAnalytics.Config.Controls
 		        return false;
 	        }
 	        
+			// A named instance is appended as host\instance, as on the main database's panel.
+			if (!string.IsNullOrEmpty(instance))
+				host += @"\" + instance;
+
 			// ConnectionString is assigned only when building succeeds. If an earlier check fails
 			// or this call throws, it keeps the value from the previous run.
 			try
