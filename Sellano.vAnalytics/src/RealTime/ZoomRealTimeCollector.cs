@@ -45,7 +45,7 @@ namespace Sellano.vAnalytics.RealTime
         private readonly IDictionary<string, ZoomDetailedMeeting> _zoomRoomMeetings = new Dictionary<string, ZoomDetailedMeeting>();
         private DateTime _lastZoomRoomCacheRefresh;
 
-        private static DateTime LastCqrReportsDeliveryDatetime { get; set; }
+        private DateTime LastCqrReportsDeliveryDatetime { get; set; }
 
         internal ZoomRealTimeCollector(ViSystem system)
             : base(system)
@@ -752,10 +752,9 @@ namespace Sellano.vAnalytics.RealTime
         /// <param name="zoomMeetings">Current zoom meetings, hosted on the endpoint</param>
         public void ProcessZoomRoomEndpointData(ICollection<ZoomDetailedMeeting> zoomMeetings)
         {
-            // This timestamp is static, so the 10-second throttle is shared by every instance of
-            // this collector in the process. It is set only after a successful upload, so a failed
-            // upload is retried on the next poll. Its initial MinValue lets the first call
-            // through.
+            // Each collector keeps its own timestamp, so one Zoom system's upload does not hold
+            // back another's. It is set only after a successful upload, so a failed upload is
+            // retried on the next poll. Its initial MinValue lets the first call through.
             var nextLastCqrDateTime = LastCqrReportsDeliveryDatetime.AddSeconds(CqrReportsDeliveryIntervalInSeconds);
             if (DateTime.Now < nextLastCqrDateTime)
             {

@@ -101,6 +101,13 @@ namespace Sellano.Tests.Devices
                     var vmon = device.Uploaded("realtime", 1, "*-vmon.json").Single();
                     Assert.Contains("\"id\":11,\"status\":\"InCall\"", vmon);
                 }
+
+                // A second Zoom system polled right after the first still reports its Zoom Rooms.
+                using (var second = RealTimeCollectorFactory.CreateCollectorsForSystem(new ViSystem(system) { id = 1903 }).Single())
+                {
+                    second.Poll();
+                    Assert.Equal(2, device.Uploaded("realtime", 2, "*-vmon.json").Length);
+                }
             }
         }
     }
