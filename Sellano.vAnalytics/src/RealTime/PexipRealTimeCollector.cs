@@ -23,10 +23,10 @@ namespace Sellano.vAnalytics.RealTime
         private PexipAdapter _adapter;
         private int _minRefreshTtl;
         /// <summary>
-        /// Static, so every Pexip collector in the process shares one timer. The first orphan check
-        /// runs at least ten minutes after the class is first used.
+        /// Each collector keeps its own timer, so one Pexip system's check does not hold back
+        /// another's. The first orphan check runs at least ten minutes after the collector is made.
         /// </summary>
-        private static DateTime _lastOrphanCheckTime = DateTime.Now;
+        private DateTime _lastOrphanCheckTime = DateTime.Now;
         private Thread _refreshingThread;
         private RefreshingCache<string, Participant> _participantRefreshingCache;
         private List<Vmr> _changedVmr;
